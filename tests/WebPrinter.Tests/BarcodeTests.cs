@@ -6,7 +6,7 @@ using ZXing;
 
 namespace WebPrinter.Tests
 {
-    public class BarcodeTests
+    public class BarcodeTests : PrintTest
     {
         [Fact]
         public void GenBarcodeWritesAJpegThatReadsBack()

@@ -1,0 +1,54 @@
+// Stand-in for what Windows gives WebPrinter and Mono on Linux does not. Built beside WebPrinter.exe,
+// it runs WebPrinter after Prepare():
+// - the files that WebPrinter opens by Windows paths (data\config.ini, img\logo.png, ...) are copied
+//   from data/ and img/ to those names, which on Linux are single files with a backslash in their name;
+// - every print class's printdoc gets, for each page, the printable area that a Windows printer driver
+//   reports (the page's paper rectangle), where Mono leaves it 0 by 0, and draws in hundredths of an
+//   inch as on Windows: libgdiplus's printer graphics places shapes in hundredths but text in points,
+//   so both are drawn in points scaled to hundredths.
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Reflection;
+
+namespace MonoHost
+{
+    public static class Host
+    {
+        public static void Prepare()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string folder in new[] { "data", "img" })
+                foreach (string file in Directory.GetFiles(dir + folder))
+                    File.Copy(file, dir + folder + "\\" + Path.GetFileName(file), true);
+
+            foreach (Type type in typeof(WebPrinter.Program).Assembly.GetTypes())
+            {
+                FieldInfo printdoc = type.GetField("printdoc", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (printdoc == null) continue;
+                ((PrintDocument)printdoc.GetValue(null)).QueryPageSettings += DriverPrintableArea;
+                ((PrintDocument)printdoc.GetValue(null)).PrintPage += HundredthsOfAnInch;
+            }
+        }
+
+        static void HundredthsOfAnInch(object sender, PrintPageEventArgs e)
+        {
+            e.Graphics.PageUnit = GraphicsUnit.Point;
+            e.Graphics.ScaleTransform(0.72f, 0.72f);
+        }
+
+        static void DriverPrintableArea(object sender, QueryPageSettingsEventArgs e)
+        {
+            typeof(PageSettings).GetField("printableArea", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(e.PageSettings, (RectangleF)e.PageSettings.Bounds);
+        }
+
+        [STAThread]
+        static void Main()
+        {
+            Prepare();
+            typeof(WebPrinter.Program).Assembly.EntryPoint.Invoke(null, null);
+        }
+    }
+}
