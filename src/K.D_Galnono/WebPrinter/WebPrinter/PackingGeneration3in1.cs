@@ -128,7 +128,7 @@ namespace WebPrinter
             DrawString(sm["ItemCode"].ToString() + " - " + objdata["Lot"].ToString().PadLeft(4, '0'), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             
-            CurrentY = topMargin;
+            CurrentY = topMargin + cardtop;
         }
         private static void qrbarcode(string txtcode)
         {
