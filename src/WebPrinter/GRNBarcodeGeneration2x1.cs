@@ -109,7 +109,7 @@ namespace WebPrinter
             DrawString((token["Expire"].ToString() == "YES") ? "E.X.D " + DateTime.Parse(objdata["ExpirDate"].ToString()).ToString("yyyy MMM dd").ToUpper() : "-", InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, false, TextAlign.RIGHT, true, 0, 0, InvoiceWidth/countinline - (cardleft + cardright));
             DrawString(objdata["ItemCode"].ToString(), InvoiceFont4bold, false, TextAlign.CENTER, false, 0, 0, (InvoiceWidth / countinline) - (cardleft + cardright) - 50);
-            CurrentY = topMargin;
+            CurrentY = topMargin + cardtop;
         }
 
         private static void qrbarcode(string txtcode)

@@ -166,7 +166,7 @@ namespace WebPrinter
             DrawRotatedTextAt(objdata["CostCode"].ToString() + Program.INI.Read("BARCODEITEM", "costcodeadd").ToString(), TextAlignRotated.BOTTOMLEFT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold), 0);
 
             DrawRotatedTextAt(objdata["ItemCode"].ToString(), TextAlignRotated.BOTTOMRIGHT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "itemcode")), FontStyle.Bold), (InvoiceWidth / Program.barcodecount));
-            CurrentY = topMargin;
+            CurrentY = topMargin + cardtop;
         }
 
         static void qrbarcode(string txtcode)

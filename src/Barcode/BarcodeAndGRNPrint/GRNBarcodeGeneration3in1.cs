@@ -123,7 +123,7 @@ namespace WebPrinter
             CurrentY += 2;
             DrawString(stockm["ItemCode"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
-            CurrentY = topMargin;
+            CurrentY = topMargin + cardtop;
         }
 
         private static void qrbarcode(string txtcode)
