@@ -85,6 +85,7 @@ namespace TalteZa.Common
             page = 1;
             skip = 0;
             skipbody = false;
+            totdis = 0;
 
             if (p == 1)
                 printd.ShowDialog();
@@ -230,7 +231,6 @@ namespace TalteZa.Common
             DrawLine();
 
             i = 0;
-            totdis = 0;
 
             JToken row;
 
