@@ -189,7 +189,7 @@ namespace TalteZa.Common
 			DrawLine();
 
 			i = 0;
-			totdis = 0;
+			if (skip == 0) totdis = 0;
 			foreach (JToken row in objdata["lab_request_body"])
 			{
 				if(CurrentY + 20 > InvoiceHeight) {
