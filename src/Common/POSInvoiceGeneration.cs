@@ -85,7 +85,6 @@ namespace TalteZa.Common
             page = 1;
             skip = 0;
             skipbody = false;
-            totdis = 0;
 
             if (p == 1)
                 printd.ShowDialog();
@@ -231,6 +230,7 @@ namespace TalteZa.Common
             DrawLine();
 
             i = 0;
+            if (skip == 0) totdis = 0;
 
             JToken row;
 

@@ -35,13 +35,15 @@ namespace MonoHost
         static void HundredthsOfAnInch(object sender, PrintPageEventArgs e)
         {
             e.Graphics.PageUnit = GraphicsUnit.Point;
+            e.Graphics.ResetTransform();
             e.Graphics.ScaleTransform(0.72f, 0.72f);
         }
 
         static void DriverPrintableArea(object sender, QueryPageSettingsEventArgs e)
         {
-            typeof(PageSettings).GetField("printableArea", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(e.PageSettings, (RectangleF)e.PageSettings.Bounds);
+            PaperSize paper = e.PageSettings.PaperSize;
+            typeof(PageSettings).GetField("printableArea", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(e.PageSettings,
+                e.PageSettings.Landscape ? new RectangleF(0, 0, paper.Height, paper.Width) : new RectangleF(0, 0, paper.Width, paper.Height));
         }
 
         [STAThread]

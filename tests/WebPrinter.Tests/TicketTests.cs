@@ -94,14 +94,14 @@ namespace WebPrinter.Tests
         public void OrderTicketOverflowGoesOnToANewPageWithoutRepeats()
         {
             OrderTicket ticket = JsonConvert.DeserializeObject<OrderTicket>(Json("ticket_order").ToString());
-            ticket.Items = Enumerable.Range(1, 30).Select(n => new OrderItems { Name = "Dish-" + n.ToString("00"), Description = "", Qty = n, Status = "" }).ToList();
+            ticket.Items = Enumerable.Range(1, 40).Select(n => new OrderItems { Name = "Dish-" + n.ToString("00"), Description = "", Qty = n, Status = "" }).ToList();
             POSOrderTicketGeneration.objdata = ticket;
             string text = Text(() => POSOrderTicketGeneration.PrintPOSInvoice());
             string[] pages = text.Split('\f');
             Assert.True(pages.Count(p => p.Trim() != "") >= 2);
             Assert.Single(Regex.Matches(text, "ORDER TICKET"));
-            Assert.Contains("Dish-30", pages[1]);
-            Assert.Equal(Enumerable.Range(1, 30), Numbers(text, @"Dish-(\d\d)"));
+            Assert.Contains("Dish-40", pages[1]);
+            Assert.Equal(Enumerable.Range(1, 40), Numbers(text, @"Dish-(\d\d)"));
         }
     }
 }
