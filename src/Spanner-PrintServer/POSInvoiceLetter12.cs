@@ -241,7 +241,7 @@ namespace TalteZa.Common {
 
                     DrawString(p["Qty"].ToString(), InvoiceFont, false);
                         DrawString(p["stock_master"]["ItemCode"].ToString(), InvoiceHeadFont, false, 50);
-                DrawTextBox(p["stock_master"]["Name"] + " " + p["Description"], InvoiceFont, InvoiceWidth - 200, Alignment.Left, out h, 150,0,true);
+                DrawTextBox(p["stock_master"]["Name"].ToString() + " " + p["Description"], InvoiceFont, InvoiceWidth - 200, Alignment.Left, out h, 150,0,true);
                 CurrentY += 2;
                       DrawString(p["Price"].ToString(), InvoiceFont,false,TextAlign.RIGHT,true,100);
                         DrawString(p["Total"].ToString(), InvoiceFont, false, TextAlign.RIGHT,true);

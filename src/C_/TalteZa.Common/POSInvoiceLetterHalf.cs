@@ -30,10 +30,10 @@ namespace TalteZa.Common
 
         public static int sinhalayeargap = 544;
         public static string[] sinhalamonths = {
-            "දුරුතු","නවම්","නවම්","මැදින්","බක්","වෙසක්","ඇසළ",
+            "දුරුතු","නවම්","මැදින්","බක්","වෙසක්","පොසොන්","ඇසළ",
             "නිකිණි","බිනර","වප්","ඉල්","උඳුවප්"
         };
-        public static string[] sinhaladays = { "ශනි", "රවි", "සඳු", "කුජ", "බුද", "ගුරු", "කිවි" };
+        public static string[] sinhaladays = { "රවි", "සඳු", "කුජ", "බුද", "ගුරු", "කිවි", "ශනි" };
         public static int companyfontsize = Convert.ToInt16(Program.INI.Read("INVOICEFONTSIZE", "head"));
 
         static double totdis = 0;
@@ -103,6 +103,8 @@ namespace TalteZa.Common
             page = 1;
             skip = 0;
             skipbody = false;
+            totdis = 0;
+            totitemdiscount = 0;
 
             if (p == 1)
                 printd.ShowDialog();
@@ -240,8 +242,6 @@ namespace TalteZa.Common
 
             i = 0;
 
-            totdis = 0;
-
             int tablepositiontop = CurrentY;
 
             JArray invoice_body = (JArray)objdata["invoice_body"];
@@ -311,11 +311,11 @@ namespace TalteZa.Common
 
                     itname = "";
 
-                    if (i < bodylength - 1)
+                    if (i < bodylength)
                     {
                         for (int l = 0; l < namearr.Length; l++)
                         {
-                            itname += invoice_body[i + 1]["stock_master"][namearr[l]].ToString() + " ";
+                            itname += invoice_body[i]["stock_master"][namearr[l]].ToString() + " ";
                         }
 
                         int nextnameheigh = DrawWrappedText(itname.TrimEnd(' '), nameFont, namewidth, nameLeft, true);

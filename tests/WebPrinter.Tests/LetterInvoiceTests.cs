@@ -1,0 +1,142 @@
+using System;
+using Newtonsoft.Json.Linq;
+using TalteZa.Common;
+using Xunit;
+
+namespace WebPrinter.Tests
+{
+    public class LetterInvoiceTests : PrintTest
+    {
+        static string PrintHalf(JObject data)
+        {
+            POSInvoiceLetterHalf.objdata = data;
+            return Text(() => POSInvoiceLetterHalf.PrintPOSInvoice(2));
+        }
+
+        static string Print12(JObject data)
+        {
+            POSInvoiceLetter12.objdata = data;
+            return Text(() => POSInvoiceLetter12.PrintPOSInvoice(2));
+        }
+
+        // InvNo and the date are drawn at x 665, off the 300 wide INVOICEPAGE of config.ini
+        [Fact]
+        public void LetterHalfPrintsItsItemsAndTotals()
+        {
+            string text = PrintHalf(Json("letterhalf"));
+            Assert.Contains("Kamal", text);
+            Assert.Contains("Sunil Perera", text);
+            Assert.Contains("Rice 5kg", text);
+            Assert.Contains("Sugar 1kg", text);
+            Assert.Contains("460.00", text);
+            Assert.Contains("1,250.00", text);
+            Assert.Contains("40.00", text);
+            Assert.Contains("1,190.00", text);
+        }
+
+        // pdftotext gives only the first letters of each Sinhala word: Medin, Ravi (Sunday); Poson, Shani (Saturday)
+        [Fact]
+        public void LetterHalfPrintsTheSinhalaMonthDayAndYear()
+        {
+            JObject data = Json("letterhalf");
+            string march = PrintHalf(data).Split('\n')[0];
+            data["Date"] = "2026-06-20 09:00:00";
+            string june = PrintHalf(data).Split('\n')[0];
+            Assert.Contains("2569", march);
+            Assert.Contains("\u0db8\u0dd0", march, StringComparison.Ordinal);
+            Assert.Contains("\u0dc0\u0db1 \u0dbb", march, StringComparison.Ordinal);
+            Assert.Contains("2570", june);
+            Assert.Contains("\u0dd9\u0db4\u0dcf", june, StringComparison.Ordinal);
+            Assert.Contains("\u0dc0\u0db1 \u0dc1", june, StringComparison.Ordinal);
+        }
+
+        [Fact]
+        public void LetterHalfStartsEachInvoiceWithoutDiscount()
+        {
+            JObject data = Json("letterhalf");
+            PrintHalf(data);
+            data["sales_emp"] = null;
+            data["invoice_body"][0]["DiscountV"] = 0;
+            string text = PrintHalf(data);
+            Assert.DoesNotContain("Kamal", text);
+            Assert.DoesNotContain("40.00", text);
+            Assert.Matches(@"\s0\.00\s", text);
+        }
+
+        // 31 rows fill the list: the 32nd goes to page 2, and the discount counts both pages
+        [Fact]
+        public void LetterHalfCarriesItemsAndDiscountToASecondPage()
+        {
+            JObject data = Json("letterhalf");
+            JArray body = (JArray)data["invoice_body"];
+            for (int k = 0; k < 30; k++)
+            {
+                JToken item = body[1].DeepClone();
+                item["stock_master"]["Name"] = "Item " + k;
+                item["DiscountV"] = k == 29 ? 1 : 0;
+                body.Add(item);
+            }
+            string[] pages = PrintHalf(data).Split('\f');
+            Assert.Contains("Item 28", pages[0]);
+            Assert.Contains("-------", pages[0]);
+            Assert.DoesNotContain("Item 29", pages[0]);
+            Assert.Contains("Item 29", pages[1]);
+            Assert.Contains("43.00", pages[1]);
+        }
+
+        [Fact]
+        public void Letter12PrintsItsItemsAndTotals()
+        {
+            string text = Print12(Json("letter12"));
+            Assert.Contains("BILL NO : #INV-3001", text);
+            Assert.Contains("2026-Mar-15 10:20:00 AM", text);
+            Assert.Contains("Rice 5kg white", text);
+            Assert.Contains("Sugar 1kg", text);
+            Assert.Contains("275.00", text);
+            Assert.Contains("825.00", text);
+            Assert.Contains("CASHIER-Nimal", text);
+            Assert.Contains("1325.00", text);
+            Assert.Contains("PAID CASH: Rs.", text);
+            Assert.Contains("1500.00", text);
+            Assert.Contains("175.00", text);
+        }
+
+        [Fact]
+        public void Letter12PrintsAnExchangePaidByCard()
+        {
+            JObject data = Json("letter12");
+            data["RefInv"] = "INV-3000";
+            data["invoice_exchange"] = new JObject { ["Total"] = 300 };
+            data["invoice_pay"]["Cash"] = 0;
+            data["invoice_pay"]["Card"] = 1025;
+            string text = Print12(data);
+            Assert.Contains("EXCHANGE INVOICE", text);
+            Assert.Contains("EX BILL NO : #INV-3000", text);
+            Assert.Contains("EXCHANGE TOTAL: Rs.", text);
+            Assert.Contains("300.00", text);
+            Assert.Contains("PAID CARD: Rs.", text);
+            Assert.Contains("1025.00", text);
+            Assert.DoesNotContain("PAID CASH", text);
+        }
+
+        [Fact]
+        public void Letter12CarriesItemsToASecondPage()
+        {
+            JObject data = Json("letter12");
+            JArray body = (JArray)data["invoice_body"];
+            for (int k = 0; k < 70; k++)
+            {
+                JToken item = body[1].DeepClone();
+                item["stock_master"]["Name"] = "Item " + k;
+                body.Add(item);
+            }
+            string[] pages = Print12(data).Split('\f');
+            Assert.Contains("BILL NO", pages[0]);
+            Assert.Contains("Item 0", pages[0]);
+            Assert.DoesNotContain("TOTAL AMOUNT", pages[0]);
+            Assert.DoesNotContain("BILL NO", pages[1]);
+            Assert.Contains("Item 69", pages[1]);
+            Assert.Contains("TOTAL AMOUNT", pages[1]);
+        }
+    }
+}
