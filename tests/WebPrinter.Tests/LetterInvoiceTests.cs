@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using Newtonsoft.Json.Linq;
+using rewrini;
 using TalteZa.Common;
 using Xunit;
 
@@ -7,10 +9,22 @@ namespace WebPrinter.Tests
 {
     public class LetterInvoiceTests : PrintTest
     {
+        // LetterHalf fills in a half-letter form: the shop that uses it sets INVOICEPAGE to that size
         static string PrintHalf(JObject data)
         {
-            POSInvoiceLetterHalf.objdata = data;
-            return Text(() => POSInvoiceLetterHalf.PrintPOSInvoice(2));
+            INIFile shipped = Program.INI;
+            string halfletter = Path.GetTempFileName();
+            File.WriteAllText(halfletter, File.ReadAllText(shipped.path).Replace("width=300\nheight=1100", "width=850\nheight=550"));
+            Program.INI = new INIFile(halfletter);
+            try
+            {
+                POSInvoiceLetterHalf.objdata = data;
+                return Text(() => POSInvoiceLetterHalf.PrintPOSInvoice(2));
+            }
+            finally
+            {
+                Program.INI = shipped;
+            }
         }
 
         static string Print12(JObject data)
@@ -19,11 +33,12 @@ namespace WebPrinter.Tests
             return Text(() => POSInvoiceLetter12.PrintPOSInvoice(2));
         }
 
-        // InvNo and the date are drawn at x 665, off the 300 wide INVOICEPAGE of config.ini
         [Fact]
         public void LetterHalfPrintsItsItemsAndTotals()
         {
             string text = PrintHalf(Json("letterhalf"));
+            Assert.Contains("INV-2001", text);
+            Assert.Contains("2026-Mar-15 10:20:00 AM", text);
             Assert.Contains("Kamal", text);
             Assert.Contains("Sunil Perera", text);
             Assert.Contains("Rice 5kg", text);
@@ -63,7 +78,7 @@ namespace WebPrinter.Tests
             Assert.Matches(@"\s0\.00\s", text);
         }
 
-        // 31 rows fill the list: the 32nd goes to page 2, and the discount counts both pages
+        // 21 rows fill the list: the 22nd goes to page 2, and the discount counts both pages
         [Fact]
         public void LetterHalfCarriesItemsAndDiscountToASecondPage()
         {
@@ -77,10 +92,10 @@ namespace WebPrinter.Tests
                 body.Add(item);
             }
             string[] pages = PrintHalf(data).Split('\f');
-            Assert.Contains("Item 28", pages[0]);
+            Assert.Contains("Item 18", pages[0]);
             Assert.Contains("-------", pages[0]);
-            Assert.DoesNotContain("Item 29", pages[0]);
-            Assert.Contains("Item 29", pages[1]);
+            Assert.DoesNotContain("Item 19", pages[0]);
+            Assert.Contains("Item 19", pages[1]);
             Assert.Contains("43.00", pages[1]);
         }
 

@@ -103,8 +103,6 @@ namespace TalteZa.Common
             page = 1;
             skip = 0;
             skipbody = false;
-            totdis = 0;
-            totitemdiscount = 0;
 
             if (p == 1)
                 printd.ShowDialog();
@@ -241,6 +239,8 @@ namespace TalteZa.Common
             Font nameFont = new Font(Program.INI.Read("BARCODECARD", "sinhalanamefont"), 9, FontStyle.Bold);
 
             i = 0;
+
+            if (skip == 0) totdis = totitemdiscount = 0;
 
             int tablepositiontop = CurrentY;
 
