@@ -5,6 +5,7 @@
 set -eu
 cd "$(dirname "$0")/.."
 pdfdir=/var/spool/cups-pdf/WebPrinter
+mkdir -p "$pdfdir"
 sed -i -e "s|^#\?Out .*|Out $pdfdir|" -e "s|^#\?AnonDirName .*|AnonDirName $pdfdir|" -e "s|^#\?Label .*|Label 2|" /etc/cups/cups-pdf.conf
 if lpstat -r | grep -q "not running"; then
     cupsd
