@@ -25,10 +25,11 @@ namespace MonoHost
 
             foreach (Type type in typeof(WebPrinter.Program).Assembly.GetTypes())
             {
-                FieldInfo printdoc = type.GetField("printdoc", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-                if (printdoc == null) continue;
-                ((PrintDocument)printdoc.GetValue(null)).QueryPageSettings += DriverPrintableArea;
-                ((PrintDocument)printdoc.GetValue(null)).PrintPage += HundredthsOfAnInch;
+                FieldInfo field = type.GetField("printdoc", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field == null) continue;
+                PrintDocument printdoc = (PrintDocument)field.GetValue(null);
+                printdoc.QueryPageSettings += DriverPrintableArea;
+                printdoc.PrintPage += HundredthsOfAnInch;
             }
         }
 

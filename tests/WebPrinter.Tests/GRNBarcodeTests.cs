@@ -1,23 +1,15 @@
-using System.Linq;
 using Xunit;
 
 namespace WebPrinter.Tests
 {
     public class GRNBarcodeTests : PrintTest
     {
-        // the three labels across a row start at one height: one text line holds all three copies
-        static void AssertRow(string text, string label)
-        {
-            Assert.Contains(text.Split('\n'), line => line.Split(new[] { label }, 0).Length == 4);
-        }
-
         [Fact]
         public void GRN3in1PrintsCountPagesOfThreeLabels()
         {
             GRNBarcodeGeneration3in1.objdata = Json("grn3in1");
             GRNBarcodeGeneration3in1.count = 2;
-            string[] pages = Text(() => GRNBarcodeGeneration3in1.PrintPOSInvoice(2))
-                .Split('\f').Where(p => p.Trim().Length > 0).ToArray();
+            string[] pages = Pages(() => GRNBarcodeGeneration3in1.PrintPOSInvoice(2));
             Assert.Equal(2, pages.Length);
             foreach (string page in pages)
             {

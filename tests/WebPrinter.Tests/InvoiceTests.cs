@@ -46,9 +46,9 @@ namespace WebPrinter.Tests
                 body.Add(copy);
             }
             POSInvoiceGeneration.objdata = data;
-            string[] pages = Text(() => POSInvoiceGeneration.PrintPOSInvoice(2)).Split('\f');
-            Assert.Equal(3, pages.Length); // two pages, each ended by '\f'
-            int[] first = Codes(pages[0]), second = Codes(pages[1]);
+            string[] pages = Pages(() => POSInvoiceGeneration.PrintPOSInvoice(2));
+            Assert.Equal(2, pages.Length);
+            int[] first = Numbers(pages[0], @"C(\d\d) Rice"), second = Numbers(pages[1], @"C(\d\d) Rice");
             Assert.True(first.Length > 0 && second.Length > 0);
             Assert.Equal(Enumerable.Range(1, 30), first.Concat(second));
             Assert.Matches(@"\b" + (first.Length + 1) + @"\s+C" + (first.Length + 1).ToString("00"), pages[1]);
@@ -56,11 +56,6 @@ namespace WebPrinter.Tests
             Assert.Single(Regex.Matches(pages[1], @"NET TOTAL: Rs\.\s+1200\.00"));
             // the discounts of every page: 30 x 2 x 5 on the items and 50 on the bill
             Assert.Contains("RS . 350.00", pages[1]);
-        }
-
-        static int[] Codes(string page)
-        {
-            return Regex.Matches(page, @"C(\d\d) Rice").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         }
     }
 }

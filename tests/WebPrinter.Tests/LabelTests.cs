@@ -9,7 +9,7 @@ namespace WebPrinter.Tests
         {
             POSItemBarcode.objdata = Json("labelitem");
             POSItemBarcode.count = 4;
-            string[] pages = Text(() => POSItemBarcode.PrintPOSInvoice(2)).TrimEnd('\f').Split('\f');
+            string[] pages = Pages(() => POSItemBarcode.PrintPOSInvoice(2));
             // 4 labels, 3 across (BARCODEITEM count): 2 pages
             Assert.Equal(2, pages.Length);
             Assert.Contains("Basmati Rice Premium", pages[0]);
@@ -22,7 +22,7 @@ namespace WebPrinter.Tests
         public void LabSamplePrintsAPagePerSampleWithItsCollectingPlace()
         {
             LabSampleBarcode.objdata = Json("labelsample");
-            string[] pages = Text(() => LabSampleBarcode.PrintPOSInvoice(2)).TrimEnd('\f').Split('\f');
+            string[] pages = Pages(() => LabSampleBarcode.PrintPOSInvoice(2));
             Assert.Equal(3, pages.Length);
             Assert.Contains("Mr. Ruwan", pages[0]);
             Assert.Contains("41 Y M - MAINLAB", pages[0]);

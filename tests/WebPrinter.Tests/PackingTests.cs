@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace WebPrinter.Tests
@@ -10,7 +9,7 @@ namespace WebPrinter.Tests
         {
             POSPackingGeneration.objdata = Json("packing");
             POSPackingGeneration.count = 2;
-            string[] pages = Text(() => POSPackingGeneration.PrintPOSInvoice(2)).TrimEnd('\f').Split('\f');
+            string[] pages = Pages(() => POSPackingGeneration.PrintPOSInvoice(2));
             Assert.Equal(2, pages.Length);
             foreach (string page in pages)
             {
@@ -29,8 +28,7 @@ namespace WebPrinter.Tests
             PackingGeneration3in1.objdata = Json("packing3in1");
             PackingGeneration3in1.count = 1;
             string text = Text(() => PackingGeneration3in1.PrintPOSInvoice(2));
-            // the three cards of a row start at the same height: their names share one text line
-            Assert.Contains(text.Split('\n'), line => Regex.Matches(line, "Curry Powder").Count == 3);
+            AssertRow(text, "Curry Powder");
             Assert.Contains("2026-07-05", text);
             Assert.Contains("P200 - 0007", text);
             Assert.Contains("Rs. 150.00", text);

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -33,6 +34,24 @@ namespace WebPrinter.Tests
         public static JObject Json(string name)
         {
             return JObject.Parse(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "Data/" + name + ".json"));
+        }
+
+        // The pages that print makes, each one's text
+        public static string[] Pages(Action print)
+        {
+            return Text(print).TrimEnd('\f').Split('\f');
+        }
+
+        // The labels across a row start at one height: one text line holds all three copies of label
+        public static void AssertRow(string text, string label)
+        {
+            Assert.Contains(text.Split('\n'), line => line.Split(new[] { label }, 0).Length == 4);
+        }
+
+        // The numbers that pattern's first group finds in text, in order
+        public static int[] Numbers(string text, string pattern)
+        {
+            return Regex.Matches(text, pattern, RegexOptions.Multiline).Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         }
 
         // Runs print, waits (up to 30 s) for the PDF that it makes and answers its text, pages split by '\f'

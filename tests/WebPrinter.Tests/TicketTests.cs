@@ -9,12 +9,6 @@ namespace WebPrinter.Tests
 {
     public class TicketTests : PrintTest
     {
-        // The numbers that pattern's first group finds in text, in order
-        static int[] Numbers(string text, string pattern)
-        {
-            return Regex.Matches(text, pattern, RegexOptions.Multiline).Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
-        }
-
         [Fact]
         public void LabRequestPrintsTestsTotalsAndDiscountGiven()
         {
