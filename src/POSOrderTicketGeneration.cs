@@ -55,6 +55,7 @@ namespace TalteZa.Common
         static StringFormat sf = new StringFormat();
         public static void PrintPOSInvoice()
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = FormWindowState.Maximized;

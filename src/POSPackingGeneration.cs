@@ -118,6 +118,7 @@ namespace WebPrinter
         public static void PrintPOSInvoice(byte p)
         {
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = FormWindowState.Maximized;
             printd.PrintPreviewControl.Zoom = 1;

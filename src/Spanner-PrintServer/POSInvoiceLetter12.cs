@@ -51,6 +51,7 @@ namespace TalteZa.Common {
         //1=Preview 2=Print
         public static void PrintPOSInvoice( byte p)  {
 
+                printdoc.PrintPage -= new System.Drawing.Printing.PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
                 printdoc.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(print_PrintPage);
                 printd.PrintPreviewControl.AutoZoom = false;
                 printd.WindowState = System.Windows.Forms.FormWindowState.Maximized;

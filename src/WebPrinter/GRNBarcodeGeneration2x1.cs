@@ -49,6 +49,7 @@ namespace WebPrinter
         public static int barcodeheight = Convert.ToInt16(Program.INI.Read("BARCODE", "height"));
         public static void PrintPOSInvoice(byte p)
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = FormWindowState.Maximized;

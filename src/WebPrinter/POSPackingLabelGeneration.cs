@@ -56,6 +56,7 @@ namespace WebPrinter
 
         public static void PrintPOSInvoice(byte p)
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = FormWindowState.Maximized;

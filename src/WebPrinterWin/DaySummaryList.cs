@@ -80,6 +80,7 @@ namespace TalteZa.Common
 
     public static void PrintPOSInvoice(byte p)
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = System.Windows.Forms.FormWindowState.Maximized;

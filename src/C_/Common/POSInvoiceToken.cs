@@ -48,6 +48,7 @@ namespace TalteZa.Common
 
         public static void PrintPOSInvoice(byte p)
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
 
             //Preview settings

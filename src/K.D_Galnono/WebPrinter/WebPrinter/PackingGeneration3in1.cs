@@ -67,6 +67,7 @@ namespace WebPrinter
         //end
         public static void PrintPOSInvoice(byte p)
         {
+            printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
             printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
 
             printd.PrintPreviewControl.AutoZoom = false;
