@@ -60,7 +60,7 @@ namespace WebPrinter
             SetCompanyHead(g);
 
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false;
                 i = 0;
@@ -125,6 +125,7 @@ namespace WebPrinter
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
             if (p == 1)
+            i = 0;
                 printd.ShowDialog();
             else if (p == 2)
                 printdoc.Print();

@@ -92,6 +92,7 @@ namespace WebPrinter
 
             printdoc.PrinterSettings.PrinterName = Program.printerbarcode;
 
+            i = 0;
             if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
@@ -131,7 +132,7 @@ namespace WebPrinter
             }
 
             i++;
-            if (ccount == i)
+            if (ccount <= i)
             {
                 e.HasMorePages = false;
                 i = 0;

@@ -56,6 +56,7 @@ namespace WebPrinter
             printd.PrintPreviewControl.Zoom = 1;
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
+            i = 0;
             if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
@@ -88,7 +89,7 @@ namespace WebPrinter
             }
 
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false;
                 i = 0;

@@ -87,6 +87,7 @@ namespace WebPrinter
             printd.PrintPreviewControl.Zoom = 1;
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
+            i = 0;
             if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
@@ -119,7 +120,7 @@ namespace WebPrinter
                 CurrentX += InvoiceWidth / Program.barcodecount;
             }
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false; i = 0;
             }

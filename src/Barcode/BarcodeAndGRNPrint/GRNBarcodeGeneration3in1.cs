@@ -66,6 +66,7 @@ namespace WebPrinter
             printd.PrintPreviewControl.Zoom = 1;
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
+            i = 0;
             if (p == 1) printd.ShowDialog();
             else if (p == 2) printdoc.Print();
             printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage);
@@ -98,7 +99,7 @@ namespace WebPrinter
             }
 
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false;
                 i = 0;

@@ -74,6 +74,7 @@ namespace WebPrinter
             printd.Document = printdoc;
 
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
+            i = 0;
             if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
@@ -109,7 +110,7 @@ namespace WebPrinter
                 CurrentX += InvoiceWidth / 3;
             }
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false;
                 i = 0;

@@ -76,6 +76,7 @@ namespace WebPrinter
 
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
+            i = 0;
             if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
@@ -103,7 +104,7 @@ namespace WebPrinter
             CurrentX = leftMargin;
             for (int j = 0; j < 3; j++) { PackMid(); CurrentX += (InvoiceWidth / 3); }
             i++;
-            if (count == i)
+            if (count <= i)
             {
                 e.HasMorePages = false;
                 i = 0;
