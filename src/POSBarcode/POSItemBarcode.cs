@@ -168,6 +168,7 @@ namespace WebPrinter
             CurrentY = CurrentY + gapcompany;
 
             CurrentY = topMargin;
+            CurrentX -= cardleft;
 
         }
 

@@ -112,6 +112,7 @@ namespace WebPrinter
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, false, TextAlign.RIGHT, true, 0, 0, InvoiceWidth/countinline - (cardleft + cardright));
             DrawString(objdata["ItemCode"].ToString(), InvoiceFont4bold, false, TextAlign.CENTER, false, 0, 0, (InvoiceWidth / countinline) - (cardleft + cardright) - 50);
             CurrentY = topMargin + cardtop;
+            CurrentX = CurrentX - cardleft;
         }
 
         private static void qrbarcode(string txtcode)

@@ -170,6 +170,7 @@ namespace WebPrinter
             DrawRotatedTextAt(objdata["ItemCode"].ToString(), TextAlignRotated.BOTTOMRIGHT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "itemcode")), FontStyle.Bold), (InvoiceWidth / Program.barcodecount));
             CurrentY = topMargin + cardtop;
         }
+            CurrentX -= cardleft;
 
         static void qrbarcode(string txtcode)
         {

@@ -126,6 +126,7 @@ namespace WebPrinter
             DrawString(stockm["ItemCode"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             CurrentY = topMargin + cardtop;
+            CurrentX -= cardleft;
         }
 
         private static void qrbarcode(string txtcode)

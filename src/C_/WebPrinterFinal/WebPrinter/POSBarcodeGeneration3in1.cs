@@ -132,6 +132,7 @@ namespace WebPrinter
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
 
             CurrentY = topMargin;
+            CurrentX -= cardleft;
         }
         private static void qrbarcode(string txtcode)
         {
