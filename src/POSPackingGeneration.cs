@@ -312,7 +312,7 @@ namespace WebPrinter
             {
                 case TextAlign.LEFT:
 
-                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentY);
+                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentBottomY);
 
                     break;
                 case TextAlign.CENTER:

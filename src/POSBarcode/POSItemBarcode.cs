@@ -305,7 +305,7 @@ namespace WebPrinter
             switch (align)
             {
                 case TextAlign.LEFT:
-                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentY);
+                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentBottomY);
                     break;
                 case TextAlign.CENTER:
                     graphic.DrawString(text, font, BlackBrush, CurrentX + leftaddmar + 

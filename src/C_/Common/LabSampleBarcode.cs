@@ -257,7 +257,7 @@ namespace WebPrinter
             switch (align)
             {
                 case TextAlign.LEFT:
-                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentY);
+                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentBottomY);
                     break;
                 case TextAlign.CENTER:
                     graphic.DrawString(text, font, BlueBrush, (CurrentX + leftaddmar) + (((newwidth == 0 ? InvoiceWidth - leftaddmar : newwidth) - leftm - (int)graphic.MeasureString(text, font).Width) / 2) + leftm + leftadd, CurrentBottomY);

@@ -267,7 +267,7 @@ namespace WebPrinter
                     graphic.DrawString(text, font, BlueBrush, CurrentX + leftaddmar + ((newwidth == 0 ? InvoiceWidth - leftaddmar : newwidth) - leftm - (int)graphic.MeasureString(text, font).Width) / 2 + leftm + leftadd, CurrentBottomY);
                     break;
                 case TextAlign.LEFT:
-                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentY);
+                    graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd + leftaddmar, CurrentBottomY);
                     break;
             }
 
