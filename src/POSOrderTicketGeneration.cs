@@ -116,6 +116,7 @@ namespace TalteZa.Common
                 Image logo =  Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.png");
                 g.DrawImage(logo, CurrentX+((InvoiceWidth- 120)/2), CurrentY+5, 120,120);
                 CurrentY += 120+10;
+                logo.Dispose();
             }
             CurrentY += 5;
         }

@@ -76,6 +76,7 @@ namespace WebPrinter
         {
             Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo-2.jpg");
             g.DrawImage(logo, CurrentX, 20, InvoiceHeight / 2 - 20, InvoiceHeight - 40);
+            logo.Dispose();
             CurrentY = InvoiceHeight - 20;
             leftaddmar = 0;
             DrawString("Item Code : " + objdata["stock_master"]["ItemCode"].ToString(), InvoiceFont3bold, false, TextAlign.CENTER, false, 0, 0, 90);
@@ -184,6 +185,7 @@ namespace WebPrinter
             Bitmap img = barcode.Write(txtcode);
 
             graphic.DrawImage(img, rightMargin - 40, CurrentY + 10, 20, 20);
+            img.Dispose();
 
             barcode = new ZXing.BarcodeWriter();
             var options2 = new ZXing.Common.EncodingOptions()
@@ -201,6 +203,7 @@ namespace WebPrinter
 
             CurrentY += 10;
             graphic.DrawImage(img2, CurrentX + leftaddmar, CurrentY, 150, 20);
+            img2.Dispose();
 
         }
         static void barcode(string txtcode)

@@ -149,6 +149,7 @@ namespace TalteZa.Common
                 g.InterpolationMode = InterpolationMode.High;
                 Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + @"img\logo.png");
                 g.DrawImage(logo, CurrentX + ((InvoiceWidth / 2) - (width / 2)), CurrentY, width, height);
+                logo.Dispose();
                 CurrentY +=  height;
             }
 
@@ -498,6 +499,7 @@ namespace TalteZa.Common
             Bitmap bitmap1 = w.Write(objdata["InvNo"].ToString());
 
             graphic.DrawImage(bitmap1, rightMargin-85, CurrentY+5, 75, 75);
+            bitmap1.Dispose();
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
@@ -515,6 +517,7 @@ namespace TalteZa.Common
 
             CurrentY += 10;
             graphic.DrawImage(bitmap2, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            bitmap2.Dispose();
 
             CurrentY += 72;
             DrawLine();

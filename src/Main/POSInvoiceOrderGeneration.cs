@@ -109,6 +109,7 @@ namespace TalteZa.Common
             g.InterpolationMode = InterpolationMode.High;
             Image img = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.png");            
             g.DrawImage(img, CurrentX + (InvoiceWidth - 120) / 2, CurrentY + 5, 120, 120);
+            img.Dispose();
             CurrentY = CurrentY + 110;
             DrawString(Program.INI.Read("COMPANY", "name"), InvTitleFont, TextAlign.CENTER);
             DrawString(Program.INI.Read("COMPANY", "web"), InvoiceFont, TextAlign.CENTER);
@@ -257,6 +258,7 @@ namespace TalteZa.Common
             wr.Format = BarcodeFormat.QR_CODE;
             Bitmap BitMapImg = wr.Write(objdata["InvNo"].ToString());
             graphic.DrawImage(BitMapImg, rightMargin-85, CurrentY+5, 75,75);
+            BitMapImg.Dispose();
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
             wr = new BarcodeWriter();
             ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions()
@@ -271,6 +273,7 @@ namespace TalteZa.Common
             BitMapImg = wr.Write(objdata["InvNo"].ToString());
             CurrentY += 10;
             graphic.DrawImage(BitMapImg, CurrentX, CurrentY, InvoiceWidth-100, 65);
+            BitMapImg.Dispose();
             CurrentY += 72;
             DrawLine();
         }

@@ -225,6 +225,7 @@ namespace WebPrinter
             barcode.Format = BarcodeFormat.CODE_128;
             Bitmap map = barcode.Write(txtcode);
             graphic.DrawImage((Image)map, CurrentX, CurrentY, w, h);
+            map.Dispose();
 
             CurrentY += h;
 

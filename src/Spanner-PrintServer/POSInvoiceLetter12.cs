@@ -205,6 +205,7 @@ namespace TalteZa.Common {
             Image logo;
                     logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\" + "logo.jpg");
             g.DrawImage(logo, CurrentX, CurrentY+5, 70, 50);
+            logo.Dispose();
             DrawString(Program.INI.Read("COMPANY", "name"), InvTitleFont, TextAlign.RIGHT);
             DrawString(Program.INI.Read("COMPANY", "address"), InvoiceFont, TextAlign.RIGHT);
             DrawString(Program.INI.Read("COMPANY", "tp"), InvoiceFont, TextAlign.RIGHT);

@@ -13,7 +13,7 @@ namespace WebPrinter
             string file = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "Barcode/" + txt + ".jpeg");
             if (!file.StartsWith(folder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Barcode text does not form a file name inside the Barcode folder.", "txt");
-            Code128Rendering.MakeBarcodeImage(txt, 3, true).Save(file, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (System.Drawing.Image image = Code128Rendering.MakeBarcodeImage(txt, 3, true)) image.Save(file, System.Drawing.Imaging.ImageFormat.Jpeg);
 
         }
     }

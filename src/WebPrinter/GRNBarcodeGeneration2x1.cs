@@ -143,6 +143,7 @@ namespace WebPrinter
             barcodeWriter.Format = BarcodeFormat.CODE_128;
             Bitmap barcodeImage = barcodeWriter.Write(txtcode);
             graphic.DrawImage((Image)barcodeImage, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            barcodeImage.Dispose();
             if (lineheight == true)
                 CurrentY = CurrentY + h;
         }

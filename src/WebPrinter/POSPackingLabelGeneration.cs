@@ -99,6 +99,7 @@ namespace WebPrinter
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Default;
             CurrentX += 10;
             g.DrawImage(im, CurrentX, CurrentY + 5, 120, 72);
+            im.Dispose();
             DrawString(Program.INI.Read("COMPANY", "name"), ComHeadfont, TextAlign.CENTER, 120);
             DrawString(Program.INI.Read("COMPANY", "web"), InvoiceFont, TextAlign.CENTER, 120);
             DrawString(Program.INI.Read("COMPANY", "tp"), InvoiceFont, TextAlign.CENTER, 120);
@@ -164,6 +165,7 @@ namespace WebPrinter
             writer.Format = BarcodeFormat.QR_CODE;
             System.Drawing.Bitmap imgbf = writer.Write(objdata["InvNo"].ToString());
             graphic.DrawImage(imgbf, rightMargin - 85, CurrentY+5, 75, 75);
+            imgbf.Dispose();
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
@@ -182,6 +184,7 @@ namespace WebPrinter
             
             CurrentY += 10;
             graphic.DrawImage(imgbf, CurrentX, CurrentY, InvoiceWidth-100, 65);
+            imgbf.Dispose();
             CurrentY += 72;
             DrawLine();
         }

@@ -150,6 +150,7 @@ namespace TalteZa.Common
                 g.InterpolationMode = InterpolationMode.High;
                 img = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + @"img\logo.png");
                 g.DrawImage(img, CurrentX + ((InvoiceWidth / 2) - width / 2), CurrentY, width, height);
+                img.Dispose();
                 CurrentY += height;
             }
 

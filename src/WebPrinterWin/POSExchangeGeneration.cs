@@ -121,6 +121,7 @@ namespace TalteZa.Common
             g.InterpolationMode = InterpolationMode.High;
             Image img = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + @"img\logo.png");
             g.DrawImage(img, CurrentX + (InvoiceWidth - 120) / 2, CurrentY + 5, 120, 120);
+            img.Dispose();
             CurrentY += 110;
 
             /* Print Company Name, Web, Telephone */
@@ -194,6 +195,7 @@ namespace TalteZa.Common
             writer.Format = BarcodeFormat.QR_CODE;
             var result = writer.Write(objdata["InvNo"].ToString());
             graphic.DrawImage(result, rightMargin - 85, CurrentY + 5, 75, 75);
+            result.Dispose();
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
@@ -212,6 +214,7 @@ namespace TalteZa.Common
 
             CurrentY += 10;
             graphic.DrawImage(result, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            result.Dispose();
 
             CurrentY += 72;
 

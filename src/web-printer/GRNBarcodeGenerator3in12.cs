@@ -135,7 +135,7 @@ namespace WebPrinter
         {
             CurrentX += cardleft;
 
-            DrawString(Program.INI.Read("COMPANY", "name"), new Font("Calibri", float.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold), true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / Program.barcodecount - (cardleft + cardright));
+            using (Font headfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold)) DrawString(Program.INI.Read("COMPANY", "name"), headfont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / Program.barcodecount - (cardleft + cardright));
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "company"));
 
             JToken ii = objdata["stock_master"];
@@ -144,7 +144,7 @@ namespace WebPrinter
             CurrentY += barcodeheight + 2;
 
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "barcode"));
-            DrawString(objdata["Retail"].ToString(), new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "price")), FontStyle.Bold), true, TextAlign.CENTER, true, 0, 0, (InvoiceWidth / Program.barcodecount) - (cardleft + cardright));
+            using (Font pricefont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "price")), FontStyle.Bold)) DrawString(objdata["Retail"].ToString(), pricefont, true, TextAlign.CENTER, true, 0, 0, (InvoiceWidth / Program.barcodecount) - (cardleft + cardright));
 
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "price"));
 
@@ -155,19 +155,20 @@ namespace WebPrinter
                 itemname += ii[arrs[ii1]].ToString() + " ";
             }
 
-            int width = (int)graphic.MeasureString(objdata["CostCode"].ToString(), new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")))).Height;
+            int width;
+            using (Font costfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")))) width = (int)graphic.MeasureString(objdata["CostCode"].ToString(), costfont).Height;
             DrawInBox(itemname.TrimEnd(' '), StringAlignment.Center, InvoiceFont4bold, false, width, 0, ((InvoiceWidth / Program.barcodecount) - (cardleft + cardright + (width * 2)))
                 , 0);
 
             int currenty = CurrentY;
             CurrentY = topMargin + cardtop;
             if (Program.INI.Read("BARCODEITEM", "costcodeadd").ToString() == "1")
-                DrawRotatedTextAt(objdata["SupID"].ToString().Replace("SUP", "").TrimStart('0'), TextAlignRotated.TOPLEFT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold), 0);
+                using (Font costfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold)) DrawRotatedTextAt(objdata["SupID"].ToString().Replace("SUP", "").TrimStart('0'), TextAlignRotated.TOPLEFT, costfont, 0);
 
             CurrentY = currenty;
-            DrawRotatedTextAt(objdata["CostCode"].ToString() + Program.INI.Read("BARCODEITEM", "costcodeadd").ToString(), TextAlignRotated.BOTTOMLEFT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold), 0);
+            using (Font costfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold)) DrawRotatedTextAt(objdata["CostCode"].ToString(), TextAlignRotated.BOTTOMLEFT, costfont, 0);
 
-            DrawRotatedTextAt(objdata["ItemCode"].ToString(), TextAlignRotated.BOTTOMRIGHT, new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "itemcode")), FontStyle.Bold), (InvoiceWidth / Program.barcodecount));
+            using (Font itemcodefont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "itemcode")), FontStyle.Bold)) DrawRotatedTextAt(objdata["ItemCode"].ToString(), TextAlignRotated.BOTTOMRIGHT, itemcodefont, (InvoiceWidth / Program.barcodecount));
             CurrentY = topMargin + cardtop;
         }
             CurrentX -= cardleft;
@@ -201,6 +202,7 @@ namespace WebPrinter
             writer.Format = BarcodeFormat.CODE_128;
             var result1 = writer.Write(txtcode);
             graphic.DrawImage(result1, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            result1.Dispose();
             if (lineheight)
                 CurrentY += h;
         }

@@ -113,7 +113,7 @@ namespace WebPrinter
         private static void PackMid()
         {
             CurrentX += cardleft;
-            DrawString(Program.INI.Read("COMPANY", "name"), new Font("Calibri", Single.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold), true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
+            using (Font headfont = new Font("Calibri", Single.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold)) DrawString(Program.INI.Read("COMPANY", "name"), headfont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             //string------
             JToken stockm = objdata["stock_master"];
             DrawInBox(stockm["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright), 25);
@@ -159,6 +159,7 @@ namespace WebPrinter
             barcodewriter.Format = ZXing.BarcodeFormat.CODE_128;
             Bitmap barcode = barcodewriter.Write(txtcode);
             graphic.DrawImage(barcode, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            barcode.Dispose();
             if (lineheight) CurrentY += h;
         }
 

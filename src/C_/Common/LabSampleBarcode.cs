@@ -179,6 +179,7 @@ namespace WebPrinter
             
 
             graphic.DrawImage(b2, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            b2.Dispose();
             if (lineheight) CurrentY = CurrentY + h;
 
 

@@ -152,6 +152,7 @@ namespace TalteZa.Common
             Bitmap b1 = writer.Write(objdata["InvNo"].ToString());
             
             graphic.DrawImage(b1, rightMargin - 85, CurrentY + 5, 75, 75);
+            b1.Dispose();
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
             writer = new BarcodeWriter();
@@ -164,6 +165,7 @@ namespace TalteZa.Common
 
             CurrentY += 10;
             graphic.DrawImage(b2, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            b2.Dispose();
             CurrentY += 72;
 
             DrawLine();

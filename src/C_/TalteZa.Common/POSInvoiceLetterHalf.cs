@@ -258,6 +258,7 @@ namespace TalteZa.Common
                     e.HasMorePages = true;
                     skip = i;
                     return;
+                    nameFont.Dispose();
                 }
                 else
                     e.HasMorePages = false;
@@ -335,6 +336,7 @@ namespace TalteZa.Common
 
             CurrentY = invoicelistheight + tablepositiontop + 2;
         }
+            nameFont.Dispose();
 
         private static void SetInvoiceFooter(PrintPageEventArgs e)
         {
@@ -534,6 +536,7 @@ namespace TalteZa.Common
                 graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(layoutRect));
             }
 
+            format.Dispose();
             return (int)size.Height;
         }
 

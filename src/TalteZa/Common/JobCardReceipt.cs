@@ -124,6 +124,7 @@ namespace TalteZa.Common
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                 Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.png");
                 g.DrawImage(logo, CurrentX + (InvoiceWidth / 2 - width / 2), CurrentY, width, height);
+                logo.Dispose();
                 CurrentY += height;
             }
 

@@ -118,6 +118,7 @@ namespace TalteZa.Common
 				g.InterpolationMode = InterpolationMode.High;
 				Image imgBitmap  = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + @"img\logo.png");
 				g.DrawImage(imgBitmap, CurrentX + ((InvoiceWidth / 2) - (width / 2)), CurrentY, width, height);
+				imgBitmap.Dispose();
 				CurrentY += height;
 			}
 
@@ -321,6 +322,7 @@ namespace TalteZa.Common
 
 			Bitmap bm = QR.Write(objdata["LabNo"].ToString());
 			graphic.DrawImage(bm, (rightMargin - 85), (CurrentY + 5),  75, 75);
+			bm.Dispose();
 			DrawLineVertical((rightMargin - 100), CurrentY,  85);
 
 
@@ -331,6 +333,7 @@ namespace TalteZa.Common
 			bm = QR.Write(objdata["LabNo"].ToString());
 			CurrentY += 10;
 			graphic.DrawImage(bm, CurrentX,(CurrentY), InvoiceWidth - 100, 65);
+			bm.Dispose();
 			CurrentY += 72;
 
 			DrawLine();

@@ -183,6 +183,7 @@ namespace WebPrinter
 
             Bitmap bmp = bw.Write(txtcode);
             graphic.DrawImage(bmp, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            bmp.Dispose();
 
             CurrentY += h;
         }

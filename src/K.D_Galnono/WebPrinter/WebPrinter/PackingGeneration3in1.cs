@@ -162,6 +162,7 @@ namespace WebPrinter
             barcode.Format = BarcodeFormat.CODE_128;
             Bitmap bitmap = barcode.Write(txtcode);
             graphic.DrawImage(bitmap, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            bitmap.Dispose();
             if (lineheight)
                 CurrentY += h;
 
