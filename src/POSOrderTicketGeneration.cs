@@ -98,6 +98,7 @@ namespace TalteZa.Common
             }
             
             if (!skipbody)SetInvoiceData(e);
+            if (!e.HasMorePages) { page = 1; skip = 0; }
         }
 
 
@@ -115,8 +116,8 @@ namespace TalteZa.Common
                 g.InterpolationMode = InterpolationMode.High;
                 Image logo =  Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.png");
                 g.DrawImage(logo, CurrentX+((InvoiceWidth- 120)/2), CurrentY+5, 120,120);
-                CurrentY += 120+10;
                 logo.Dispose();
+                CurrentY += 120+10;
             }
             CurrentY += 5;
         }

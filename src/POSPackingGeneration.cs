@@ -118,15 +118,15 @@ namespace WebPrinter
         }
         public static void PrintPOSInvoice(byte p)
         {
-            printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printdoc.PrintPage -= new PrintPageEventHandler(print_PrintPage); //a print that threw may have left it attached
+            printdoc.PrintPage += new PrintPageEventHandler(print_PrintPage);
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = FormWindowState.Maximized;
             printd.PrintPreviewControl.Zoom = 1;
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printersticker;
-            if (p == 1)
             i = 0;
+            if (p == 1)
                 printd.ShowDialog();
             else if (p == 2)
                 printdoc.Print();

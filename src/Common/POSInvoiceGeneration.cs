@@ -237,7 +237,7 @@ namespace TalteZa.Common
             JToken row;
 
             //return to Exchange Invoice
-            if (objdata["RefInv"].ToString() != "")
+            if (objdata["RefInv"].ToString() != "" && page == 1)
             {
                 CurrentY += 5;
                 DrawString("RETURN", InvoiceHeadFont, TextAlign.CENTER);

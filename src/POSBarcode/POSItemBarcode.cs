@@ -149,9 +149,9 @@ namespace WebPrinter
         {
             CurrentX += cardleft;
             if(displayitem == 1)
-                 DrawString((objdata["Name"].ToString().Length > namelimit) ? objdata["Name"].ToString().Substring(0, namelimit).Trim() : objdata["Name"].ToString().Trim(), itemcodefont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth/barcodecount + (cardleft - cardright));
+                 DrawString((objdata["Name"].ToString().Length > namelimit) ? objdata["Name"].ToString().Substring(0, namelimit).Trim() : objdata["Name"].ToString().Trim(), itemnamefont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth/barcodecount + (cardleft - cardright));
             else
-                 DrawString((objdata["NameOptional"].ToString().Length > namelimit) ? objdata["NameOptional"].ToString().Substring(0, namelimit).Trim() : objdata["NameOptional"].ToString().Trim(), itemcodefont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth/barcodecount + (cardleft - cardright));
+                 DrawString((objdata["NameOptional"].ToString().Length > namelimit) ? objdata["NameOptional"].ToString().Substring(0, namelimit).Trim() : objdata["NameOptional"].ToString().Trim(), itemnamefont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth/barcodecount + (cardleft - cardright));
 
             CurrentY = CurrentY + gapitemname;
 

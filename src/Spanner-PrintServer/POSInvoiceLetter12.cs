@@ -243,7 +243,7 @@ namespace TalteZa.Common {
 
                     DrawString(p["Qty"].ToString(), InvoiceFont, false);
                         DrawString(p["stock_master"]["ItemCode"].ToString(), InvoiceHeadFont, false, 50);
-                DrawTextBox(p["stock_master"]["Name"].ToString() + " " + p["Description"], InvoiceFont, InvoiceWidth - 200, Alignment.Left, out h, 150,0,true);
+                DrawTextBox(p["stock_master"]["Name"].ToString() + " " + p["Description"], InvoiceFont, InvoiceWidth - 320, Alignment.Left, out h, 150,0,true);
                 CurrentY += 2;
                       DrawString(p["Price"].ToString(), InvoiceFont,false,TextAlign.RIGHT,true,100);
                         DrawString(p["Total"].ToString(), InvoiceFont, false, TextAlign.RIGHT,true);
@@ -266,7 +266,8 @@ namespace TalteZa.Common {
 
             if (e.HasMorePages == true) return;
 
-            if (InvoiceHeight<CurrentY+(InvoiceHeadFont.Height*2)&&footerlooppos==0)
+            //the footer needs up to ten lines: five amounts, the note and the system line
+            if (InvoiceHeight<CurrentY+(InvoiceHeadFont.Height*10)&&footerlooppos==0)
             {
                 printonce = false;
                 e.HasMorePages = true;

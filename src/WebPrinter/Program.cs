@@ -24,7 +24,13 @@ namespace WebPrinter
             ListBox joblist = new ListBox { Dock = DockStyle.Fill };
             form.Controls.Add(joblist);
             Timer timer = new Timer { Interval = 3000, Enabled = true };
-            timer.Tick += (sender, e) => { timer.Stop(); FetchJobs(joblist); timer.Start(); };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                try { FetchJobs(joblist); }
+                catch (Exception ex) { new WebTask().writetxt(ex.ToString()); }
+                timer.Start();
+            };
             Application.Run(form);
         }
 

@@ -170,8 +170,8 @@ namespace WebPrinter
 
             using (Font itemcodefont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "itemcode")), FontStyle.Bold)) DrawRotatedTextAt(objdata["ItemCode"].ToString(), TextAlignRotated.BOTTOMRIGHT, itemcodefont, (InvoiceWidth / Program.barcodecount));
             CurrentY = topMargin + cardtop;
-        }
             CurrentX -= cardleft;
+        }
 
         static void qrbarcode(string txtcode)
         {

@@ -192,7 +192,8 @@ namespace TalteZa.Common
 
             DateTime now = DateTime.Parse(objdata["Date"].ToString());
 
-            DateTime vesak = vesakDates[now.Year];
+            DateTime vesak;
+            if (!vesakDates.TryGetValue(now.Year, out vesak)) vesak = new DateTime(now.Year, 5, 31);
             int yeargap = sinhalayeargap;
             if (now < vesak)
             {
@@ -257,8 +258,8 @@ namespace TalteZa.Common
                     page++;
                     e.HasMorePages = true;
                     skip = i;
-                    return;
                     nameFont.Dispose();
+                    return;
                 }
                 else
                     e.HasMorePages = false;
@@ -291,7 +292,7 @@ namespace TalteZa.Common
                     DrawString(bodyitem["Price"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, pr, disy);
 
                     // Draw Item Discount
-                    DrawString((((Convert.ToDouble(bodyitem["DiscountV"].ToString())) / Convert.ToDouble(bodyitem["Price"].ToString())) * 100).ToString("0.0") + "%", InvoiceFont, false, TextAlign.RIGHT, false, dis, discy);
+                    DrawString((Convert.ToDouble(bodyitem["Price"].ToString()) == 0 ? 0 : ((Convert.ToDouble(bodyitem["DiscountV"].ToString())) / Convert.ToDouble(bodyitem["Price"].ToString())) * 100).ToString("0.0") + "%", InvoiceFont, false, TextAlign.RIGHT, false, dis, discy);
 
 
                     DrawString(bodyitem["DiscountV"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, subtotalx, subtotaly);
@@ -322,7 +323,7 @@ namespace TalteZa.Common
 
                         int nextnameheigh = DrawWrappedText(itname.TrimEnd(' '), nameFont, namewidth, nameLeft, true);
 
-                        if (CurrentY + nameHeight + 5 > tablepositiontop + invoicelistheight)
+                        if (CurrentY + nextnameheigh + 5 > tablepositiontop + invoicelistheight)
                         {
                             page++;
 
@@ -335,8 +336,8 @@ namespace TalteZa.Common
             }
 
             CurrentY = invoicelistheight + tablepositiontop + 2;
-        }
             nameFont.Dispose();
+        }
 
         private static void SetInvoiceFooter(PrintPageEventArgs e)
         {
@@ -535,8 +536,8 @@ namespace TalteZa.Common
                 graphic.DrawString(text, font, Brushes.Black, layoutRect, format);
                 graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(layoutRect));
             }
-
             format.Dispose();
+
             return (int)size.Height;
         }
 
