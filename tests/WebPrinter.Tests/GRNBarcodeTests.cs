@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WebPrinter.Tests
@@ -22,6 +23,17 @@ namespace WebPrinter.Tests
         }
 
         [Fact]
+        public void GRN3in1KeepsAWideCardMarginOnThePage()
+        {
+            GRNBarcodeGeneration3in1.objdata = Json("grn3in1");
+            GRNBarcodeGeneration3in1.count = 1;
+            int margin = GRNBarcodeGeneration3in1.cardleft;
+            GRNBarcodeGeneration3in1.cardleft = 100;
+            try { AssertRow(Text(() => GRNBarcodeGeneration3in1.PrintPOSInvoice(2)), "Sugar 1kg"); }
+            finally { GRNBarcodeGeneration3in1.cardleft = margin; }
+        }
+
+        [Fact]
         public void GRN3in12PrintsPriceNameAndCostCode()
         {
             GRNBarcodeGeneration3in12.objdata = Json("grn3in12");
@@ -29,7 +41,7 @@ namespace WebPrinter.Tests
             string text = Text(() => GRNBarcodeGeneration3in12.PrintPOSInvoice(2));
             AssertRow(text, "Rs. 1200.00");
             AssertRow(text, "Red Dhal");
-            Assert.Contains("KXA0", text);
+            Assert.Matches(@"KXA\s*\n", text);
             Assert.Contains("200111", text);
         }
 
@@ -45,6 +57,14 @@ namespace WebPrinter.Tests
             Assert.DoesNotContain("E.X.D", text);
             AssertRow(text, "Rs. 980.25");
             Assert.Contains("300555", text);
+        }
+
+        [Fact]
+        public void GRN2x1WithACountOfZeroStopsAfterOnePage()
+        {
+            GRNBarcodeGeneration2x1.objdata = Json("grn2x1");
+            GRNBarcodeGeneration2x1.count = 0;
+            Assert.Single(Pages(() => Assert.True(Task.Run(() => GRNBarcodeGeneration2x1.PrintPOSInvoice(2)).Wait(30000))));
         }
 
         [Fact]

@@ -32,6 +32,22 @@ namespace WebPrinter.Tests
         }
 
         [Fact]
+        public void ExchangeInvoicePrintsItsReturnsOnTheFirstPageOnly()
+        {
+            JObject data = Json("invoice");
+            data.Merge(Json("invoice-exchange"));
+            JArray body = (JArray)data["invoice_body"];
+            for (int n = 0; n < 30; n++)
+                body.Add(body[0].DeepClone());
+            POSInvoiceGeneration.objdata = data;
+            string[] pages = Pages(() => POSInvoiceGeneration.PrintPOSInvoice(2));
+            Assert.Equal(2, pages.Length);
+            Assert.Contains("Tea 400g", pages[0]);
+            Assert.DoesNotContain("Tea 400g", pages[1]);
+            Assert.Equal(Enumerable.Range(1, 32), Numbers(string.Join("\n", pages), @"^\s*(\d+)\s+[AB]\d00 "));
+        }
+
+        [Fact]
         public void ItemsThatOverflowThePageGoOnTheNextPage()
         {
             JObject data = Json("invoice");

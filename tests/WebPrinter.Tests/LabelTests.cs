@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WebPrinter.Tests
@@ -16,6 +18,26 @@ namespace WebPrinter.Tests
             Assert.DoesNotContain("5kg", pages[0]);
             Assert.Contains("B300", pages[0]);
             Assert.Contains("SAMPLE STORE", pages[1]);
+        }
+
+        [Fact]
+        public void ItemBarcodeWithACountOfZeroStopsAfterOnePage()
+        {
+            POSItemBarcode.objdata = Json("labelitem");
+            POSItemBarcode.count = 0;
+            Assert.Single(Pages(() => Assert.True(Task.Run(() => POSItemBarcode.PrintPOSInvoice(2)).Wait(30000))));
+        }
+
+        [Fact]
+        public void ItemBarcodePagesByCountAfterAPrintToAMissingPrinter()
+        {
+            POSItemBarcode.objdata = Json("labelitem");
+            POSItemBarcode.count = 4;
+            string printer = Program.printerbarcode;
+            Program.printerbarcode = "NoSuchPrinter";
+            try { Assert.ThrowsAny<Exception>(() => POSItemBarcode.PrintPOSInvoice(2)); }
+            finally { Program.printerbarcode = printer; }
+            Assert.Equal(2, Pages(() => POSItemBarcode.PrintPOSInvoice(2)).Length);
         }
 
         [Fact]

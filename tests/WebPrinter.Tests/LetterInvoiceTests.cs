@@ -57,6 +57,8 @@ namespace WebPrinter.Tests
             string march = PrintHalf(data).Split('\n')[0];
             data["Date"] = "2026-06-20 09:00:00";
             string june = PrintHalf(data).Split('\n')[0];
+            data["Date"] = "2027-01-10 09:00:00";
+            Assert.Contains("2570", PrintHalf(data).Split('\n')[0]);
             Assert.Contains("2569", march);
             Assert.Contains("\u0db8\u0dd0", march, StringComparison.Ordinal);
             Assert.Contains("\u0dc0\u0db1 \u0dbb", march, StringComparison.Ordinal);
@@ -97,6 +99,24 @@ namespace WebPrinter.Tests
             Assert.DoesNotContain("Item 19", pages[0]);
             Assert.Contains("Item 19", pages[1]);
             Assert.Contains("43.00", pages[1]);
+        }
+
+        // Item 18 would be the 21st row, which fits in one line but not in four
+        [Fact]
+        public void LetterHalfPutsAnItemThatWrapsPastTheListOnTheNextPage()
+        {
+            JObject data = Json("letterhalf");
+            JArray body = (JArray)data["invoice_body"];
+            for (int k = 0; k < 30; k++)
+            {
+                JToken item = body[1].DeepClone();
+                item["stock_master"]["Name"] = "Item " + k + (k == 18 ? " basmati rice of the long grain kind packed in a cloth bag of five kilograms with a handle and a zip and a label in three languages" : "");
+                body.Add(item);
+            }
+            string[] pages = PrintHalf(data).Split('\f');
+            Assert.Contains("Item 17", pages[0]);
+            Assert.DoesNotContain("Item 18", pages[0]);
+            Assert.Contains("Item 18", pages[1]);
         }
 
         [Fact]
@@ -152,6 +172,43 @@ namespace WebPrinter.Tests
             Assert.DoesNotContain("BILL NO", pages[1]);
             Assert.Contains("Item 69", pages[1]);
             Assert.Contains("TOTAL AMOUNT", pages[1]);
+        }
+
+        // 61 items leave room on the first page for two lines, not for the footer
+        [Fact]
+        public void Letter12PutsAFooterThatWouldRunOffThePageOnTheNextPage()
+        {
+            JObject data = Json("letter12");
+            JArray body = (JArray)data["invoice_body"];
+            for (int k = 0; k < 59; k++)
+                body.Add(body[1].DeepClone());
+            string text = Print12(data);
+            Assert.Matches(@"CHANGE: Rs\.\s+175\.00", text);
+            Assert.Contains("System By Example Vendor", text);
+        }
+
+        [Fact]
+        public void Letter12WrapsALongDescriptionBesideItsPrice()
+        {
+            JObject data = Json("letter12");
+            data["invoice_body"][0]["Description"] = "white, of the long grain kind, packed in a cloth bag of five kilograms with a handle and a label in three languages";
+            string text = Print12(data);
+            Assert.Matches(@"Rice 5kg white, of the long grain kind.*\s250\.00\s+500\.00\n", text);
+            Assert.Contains("three languages", text);
+        }
+
+        [Fact]
+        public void Letter12PagesAsBeforeAfterAPrintToAMissingPrinter()
+        {
+            JObject data = Json("letter12");
+            JArray body = (JArray)data["invoice_body"];
+            for (int k = 0; k < 70; k++)
+                body.Add(body[1].DeepClone());
+            string printer = Program.printerbill;
+            Program.printerbill = "NoSuchPrinter";
+            try { Assert.ThrowsAny<Exception>(() => Print12(data)); }
+            finally { Program.printerbill = printer; }
+            Assert.Equal(2, Print12(data).TrimEnd('\f').Split('\f').Length);
         }
     }
 }

@@ -34,6 +34,18 @@ namespace WebPrinter.Tests
             Assert.Contains("Rs. 150.00", text);
         }
 
+        // each card starts its own margin in from its third of the page
+        [Fact]
+        public void Packing3in1KeepsAWideCardMarginOnThePage()
+        {
+            PackingGeneration3in1.objdata = Json("packing3in1");
+            PackingGeneration3in1.count = 1;
+            int margin = PackingGeneration3in1.cardleft;
+            PackingGeneration3in1.cardleft = 100;
+            try { AssertRow(Text(() => PackingGeneration3in1.PrintPOSInvoice(2)), "Curry Powder"); }
+            finally { PackingGeneration3in1.cardleft = margin; }
+        }
+
         [Fact]
         public void PackingLabelShipsToShipFieldsAndShowsOrderTotal()
         {

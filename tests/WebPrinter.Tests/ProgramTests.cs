@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -35,6 +37,37 @@ namespace WebPrinter.Tests
             finally
             {
                 webapp.Kill();
+            }
+        }
+
+        // WebPrinter, started as the README says, asks again 3 seconds after an answer that is not JSON
+        [Fact]
+        public void WebPrinterKeepsAskingForJobsAfterAnAnswerThatIsNotJson()
+        {
+            HttpListener web = new HttpListener();
+            web.Prefixes.Add(Program.weburl);
+            web.Start();
+            Process webprinter = null;
+            try
+            {
+                JObject job = new JObject { ["id"] = 1, ["type"] = "POSInvoiceGeneration", ["print"] = 2, ["data"] = Json("invoice") };
+                Assert.Contains("INV-1001", Text(() =>
+                {
+                    webprinter = Process.Start(new ProcessStartInfo("mono", AppDomain.CurrentDomain.BaseDirectory + "MonoHost.exe") { UseShellExecute = false });
+                    foreach (string answer in new[] { "<html>Service Unavailable</html>", new JArray(job).ToString() })
+                    {
+                        Task<HttpListenerContext> request = web.GetContextAsync();
+                        Assert.True(request.Wait(20000));
+                        byte[] body = Encoding.UTF8.GetBytes(answer);
+                        request.Result.Response.OutputStream.Write(body, 0, body.Length);
+                        request.Result.Response.Close();
+                    }
+                }));
+            }
+            finally
+            {
+                webprinter?.Kill();
+                web.Stop();
             }
         }
     }

@@ -1,4 +1,6 @@
+using System.Drawing.Printing;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -96,6 +98,11 @@ namespace WebPrinter.Tests
             Assert.Single(Regex.Matches(text, "ORDER TICKET"));
             Assert.Contains("Dish-40", pages[1]);
             Assert.Equal(Enumerable.Range(1, 40), Numbers(text, @"Dish-(\d\d)"));
+            // the preview's Print button prints the same document once more
+            PrintDocument printdoc = (PrintDocument)typeof(POSOrderTicketGeneration).GetField("printdoc", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            printdoc.PrintPage += POSOrderTicketGeneration.print_PrintPage;
+            try { Assert.Equal(text, Text(printdoc.Print)); }
+            finally { printdoc.PrintPage -= POSOrderTicketGeneration.print_PrintPage; }
         }
     }
 }
