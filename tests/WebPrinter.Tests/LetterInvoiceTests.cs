@@ -174,7 +174,7 @@ namespace WebPrinter.Tests
             Assert.Contains("TOTAL AMOUNT", pages[1]);
         }
 
-        // 61 items leave room on the first page for two lines, not for the footer
+        // 61 items leave room at the page end for a few lines, not for the whole footer
         [Fact]
         public void Letter12PutsAFooterThatWouldRunOffThePageOnTheNextPage()
         {
@@ -204,11 +204,12 @@ namespace WebPrinter.Tests
             JArray body = (JArray)data["invoice_body"];
             for (int k = 0; k < 70; k++)
                 body.Add(body[1].DeepClone());
+            POSInvoiceLetter12.objdata = data;
             string printer = Program.printerbill;
             Program.printerbill = "NoSuchPrinter";
-            try { Assert.ThrowsAny<Exception>(() => Print12(data)); }
+            try { Assert.ThrowsAny<Exception>(() => POSInvoiceLetter12.PrintPOSInvoice(2)); }
             finally { Program.printerbill = printer; }
-            Assert.Equal(2, Print12(data).TrimEnd('\f').Split('\f').Length);
+            Assert.Equal(2, Pages(() => POSInvoiceLetter12.PrintPOSInvoice(2)).Length);
         }
     }
 }
