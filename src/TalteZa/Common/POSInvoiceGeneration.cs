@@ -57,7 +57,7 @@ namespace TalteZa.Common
         static int skip = 0;
         static bool skipbody = false;
 
-        static string[] namearr = Program.INI.Read("INVOICEITEM", "name").ToString().Split(new char[] { '|' });
+        static string[] namearr = Program.INI.Read("INVOICEITEM", "name").Split(new char[] { '|' });
         static int showitemcode = Convert.ToInt16(Program.INI.Read("INVOICEITEM", "itemcode"));
 
         #endregion
@@ -143,9 +143,8 @@ namespace TalteZa.Common
 
             if (Program.INI.Read("COMPANY", "logo") == "1")
             {
-                int height, width;
-                height = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "height"));
-                width = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "width"));
+                int height = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "height"));
+                int width = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "width"));
                 g.InterpolationMode = InterpolationMode.High;
                 Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + @"img\logo.png");
                 g.DrawImage(logo, CurrentX + ((InvoiceWidth / 2) - (width / 2)), CurrentY, width, height);
@@ -234,8 +233,6 @@ namespace TalteZa.Common
             i = 0;
             if (skip == 0) totdis = 0;
 
-            JToken row;
-
             //return to Exchange Invoice
             if (objdata["RefInv"].ToString() != "" && page == 1)
             {
@@ -243,10 +240,8 @@ namespace TalteZa.Common
                 DrawString("RETURN", InvoiceHeadFont, TextAlign.CENTER);
                 DrawLine();
 
-                foreach (JToken item in objdata["invoice_exchange"]["invoice_return"])
+                foreach (JToken row in objdata["invoice_exchange"]["invoice_return"])
                 {
-                    row = item;
-
                     if (CurrentY > InvoiceHeight)
                     {
                         page = page + 1;
@@ -284,10 +279,8 @@ namespace TalteZa.Common
 
 
             //Invoice Body
-            foreach (JToken item in objdata["invoice_body"])
+            foreach (JToken row in objdata["invoice_body"])
             {
-                row = item;
-
                 if (CurrentY + 20 > InvoiceHeight)
                 {
                     page = page + 1;
@@ -482,8 +475,8 @@ namespace TalteZa.Common
 
         private static void qrbarcode()
         {
-            BarcodeWriter w = new BarcodeWriter();
-            ZXing.Common.EncodingOptions o = new ZXing.Common.EncodingOptions
+            BarcodeWriter writer = new BarcodeWriter();
+            ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions
             {
                 Width = 75,
                 Height = 75,
@@ -491,29 +484,29 @@ namespace TalteZa.Common
                 PureBarcode=false
                 
             };
-            o.Hints.Add(ZXing.EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
+            options.Hints.Add(ZXing.EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
 
-            w.Renderer = new ZXing.Rendering.BitmapRenderer();
-            w.Options = o;
-            w.Format = BarcodeFormat.QR_CODE;
-            Bitmap bitmap1 = w.Write(objdata["InvNo"].ToString());
+            writer.Renderer = new ZXing.Rendering.BitmapRenderer();
+            writer.Options = options;
+            writer.Format = BarcodeFormat.QR_CODE;
+            Bitmap bitmap1 = writer.Write(objdata["InvNo"].ToString());
 
             graphic.DrawImage(bitmap1, rightMargin-85, CurrentY+5, 75, 75);
             bitmap1.Dispose();
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
-            w = new BarcodeWriter();
-            o = new ZXing.Common.EncodingOptions
+            writer = new BarcodeWriter();
+            options = new ZXing.Common.EncodingOptions
             {
                 Width = InvoiceWidth -100,
                 Height = 75,
                 Margin = 0,
                 PureBarcode = true
             };
-            w.Options = o;
-            w.Format = ZXing.BarcodeFormat.CODE_128;
-            Bitmap bitmap2 = w.Write(objdata["InvNo"].ToString());
+            writer.Options = options;
+            writer.Format = ZXing.BarcodeFormat.CODE_128;
+            Bitmap bitmap2 = writer.Write(objdata["InvNo"].ToString());
 
             CurrentY += 10;
             graphic.DrawImage(bitmap2, CurrentX, CurrentY, InvoiceWidth - 100, 65);
@@ -598,21 +591,18 @@ namespace TalteZa.Common
 
         private static void TextInRect(string txt,int leftadd=10, StringAlignment align = StringAlignment.Center)
         {
-            string text = txt;
-            SizeF size = new SizeF { };
-            size = graphic.MeasureString(text, InvoiceFont);
-            RectangleF rectF = new RectangleF(CurrentX+leftadd, CurrentY, InvoiceWidth, size.Width > (InvoiceWidth-leftadd) ? (size.Width / (InvoiceWidth-leftadd) * (size.Height + (size.Width > InvoiceWidth ? 10 : 10))) : size.Height);
+            SizeF size = graphic.MeasureString(txt, InvoiceFont);
+            RectangleF rectF = new RectangleF(CurrentX+leftadd, CurrentY, InvoiceWidth, size.Width > (InvoiceWidth-leftadd) ? (size.Width / (InvoiceWidth-leftadd) * (size.Height + 10)) : size.Height);
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            graphic.DrawString(text, InvoiceFont, System.Drawing.Brushes.Black, rectF, sf);
+            graphic.DrawString(txt, InvoiceFont, System.Drawing.Brushes.Black, rectF, sf);
 
             CurrentY = CurrentY + (int)rectF.Height;
         }
 
         private static void DrawBox(int x, int y, int w, int h)
         {
-            System.Drawing.Pen blackPen = System.Drawing.Pens.Black;
-            graphic.DrawRectangle(blackPen, x, y, w, h);
+            graphic.DrawRectangle(System.Drawing.Pens.Black, x, y, w, h);
         }
         #endregion
     }

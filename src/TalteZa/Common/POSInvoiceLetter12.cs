@@ -107,13 +107,11 @@ namespace TalteZa.Common {
         }
         private static void qrbarcode()
         {
-            BarcodeWriter qr;
-            EncodingOptions options = new EncodingOptions { Width = 75, Height = 75, Margin = 0, PureBarcode = false };
-            qr = new BarcodeWriter();
-            options = new EncodingOptions { Width = 250, Height = 30, Margin = 0, PureBarcode = true };
-            qr.Options = options;
-            qr.Format = BarcodeFormat.CODE_128;
-            Bitmap barcode = qr.Write(objdata["InvNo"].ToString());
+            BarcodeWriter writer = new BarcodeWriter();
+            EncodingOptions options = new EncodingOptions { Width = 250, Height = 30, Margin = 0, PureBarcode = true };
+            writer.Options = options;
+            writer.Format = BarcodeFormat.CODE_128;
+            Bitmap barcode = writer.Write(objdata["InvNo"].ToString());
 
             graphic.DrawImage(barcode, CurrentX, CurrentY-50,250 , 30);
         }
@@ -177,10 +175,9 @@ namespace TalteZa.Common {
             CurrentY += 2;
 
         }
-        static void DrawTextBox(string txt, Font font, int width, Alignment align,out int h, int wleft = 0, int wrigth = 0,bool Inline=false) {
-             SizeF p = new SizeF();
+        static void DrawTextBox(string txt, Font font, int width, Alignment align,out int h, int wleft = 0, int wright = 0,bool Inline=false) {
+             SizeF textSize = graphic.MeasureString(txt, font);
           
-                p = graphic.MeasureString(txt, font);
                 StringFormat sf = new StringFormat();
 
                 if (align == Alignment.Left)
@@ -194,16 +191,15 @@ namespace TalteZa.Common {
 
 
 
-                var rect = new RectangleF(CurrentX + wleft, CurrentY, width, (int)Math.Ceiling(p.Width / width) * p.Height);
+                var rect = new RectangleF(CurrentX + wleft, CurrentY, width, (int)Math.Ceiling(textSize.Width / width) * textSize.Height);
                 graphic.DrawString(txt, font, Brushes.Black, rect, sf);
-                h = (int)(Math.Ceiling(p.Width / width) * p.Height);
+                h = (int)(Math.Ceiling(textSize.Width / width) * textSize.Height);
                 if (!Inline) CurrentY += h;
         }
 
         static void SetCompanyHead(Graphics g)        {
             g.InterpolationMode = InterpolationMode.High;
-            Image logo;
-                    logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\" + "logo.jpg");
+            Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\" + "logo.jpg");
             g.DrawImage(logo, CurrentX, CurrentY+5, 70, 50);
             logo.Dispose();
             DrawString(Program.INI.Read("COMPANY", "name"), InvTitleFont, TextAlign.RIGHT);
@@ -236,21 +232,21 @@ namespace TalteZa.Common {
 
             i = 0;
             int b =0;
-            foreach (dynamic p in objdata["invoice_body"]) {
+            foreach (dynamic row in objdata["invoice_body"]) {
                 b++;
                 if ((bodylooppos > 0 && b <= bodylooppos)) continue;
                 i++;
 
-                    DrawString(p["Qty"].ToString(), InvoiceFont, false);
-                        DrawString(p["stock_master"]["ItemCode"].ToString(), InvoiceHeadFont, false, 50);
-                DrawTextBox(p["stock_master"]["Name"].ToString() + " " + p["Description"], InvoiceFont, InvoiceWidth - 320, Alignment.Left, out h, 150,0,true);
+                    DrawString(row["Qty"].ToString(), InvoiceFont, false);
+                        DrawString(row["stock_master"]["ItemCode"].ToString(), InvoiceHeadFont, false, 50);
+                DrawTextBox(row["stock_master"]["Name"].ToString() + " " + row["Description"], InvoiceFont, InvoiceWidth - 320, Alignment.Left, out h, 150,0,true);
                 CurrentY += 2;
-                      DrawString(p["Price"].ToString(), InvoiceFont,false,TextAlign.RIGHT,true,100);
-                        DrawString(p["Total"].ToString(), InvoiceFont, false, TextAlign.RIGHT,true);
+                      DrawString(row["Price"].ToString(), InvoiceFont,false,TextAlign.RIGHT,true,100);
+                        DrawString(row["Total"].ToString(), InvoiceFont, false, TextAlign.RIGHT,true);
 
                 CurrentY += h;
-                bool h1 = CurrentY + h > bottomMargin;
-                        if (h1)
+                bool pageFull = CurrentY + h > bottomMargin;
+                        if (pageFull)
                            {
                      bodylooppos = b;
                             printonce = false;
@@ -307,13 +303,10 @@ namespace TalteZa.Common {
                 }
                 DrawLine();
                
-                 string notetext;
-
-                notetext = Program.INI.Read("NOTE", "shop");
+                string notetext = Program.INI.Read("NOTE", "shop");
                 if(notetext!="")CurrentY += 10;
              
-                    SizeF stringSize = new SizeF();
-                    stringSize = graphic.MeasureString(notetext, InvoiceFont);
+                    SizeF stringSize = graphic.MeasureString(notetext, InvoiceFont);
                     System.Drawing.RectangleF rect = new System.Drawing.RectangleF(CurrentX, CurrentY, InvoiceWidth, (stringSize.Width / InvoiceWidth + 1) *stringSize.Height);
                     sf.LineAlignment = StringAlignment.Center;
                     sf.Alignment = StringAlignment.Center;

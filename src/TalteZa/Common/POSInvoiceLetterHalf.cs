@@ -73,7 +73,7 @@ namespace TalteZa.Common
         static int skip = 0;
 
         static bool skipbody = false;
-        static string[] namearr = Program.INI.Read("INVOICEITEM", "name").ToString().Split('|');
+        static string[] namearr = Program.INI.Read("INVOICEITEM", "name").Split('|');
         static int showitemcode = Convert.ToInt16(Program.INI.Read("INVOICEITEM", "itemcode"));
         static int invoicepagemargintop = Convert.ToInt16(Program.INI.Read("INVOICEPAGEMARGIN", "top"));
         static int invoicelistheight = Convert.ToInt16(Program.INI.Read("INVOICE", "listheight"));
@@ -94,7 +94,7 @@ namespace TalteZa.Common
 
             PrintController printController = new StandardPrintController();
             printdoc.PrintController = printController;
-            PaperSize ps = new PaperSize("MyCustomPage", (Int16)Convert.ToInt16(Program.INI.Read("INVOICEPAGE", "width")), Convert.ToInt32(Program.INI.Read("INVOICEPAGE", "height")));
+            PaperSize ps = new PaperSize("MyCustomPage", Convert.ToInt16(Program.INI.Read("INVOICEPAGE", "width")), Convert.ToInt32(Program.INI.Read("INVOICEPAGE", "height")));
             printdoc.DefaultPageSettings.PaperSize = ps;
             printdoc.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             printd.Document = printdoc;
@@ -150,12 +150,12 @@ namespace TalteZa.Common
 
             if (Program.INI.Read("COMPANY", "logo") == "1")
             {
-                int companyimagewidth = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "height"));
-                int companyimageheight = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "width"));
+                int height = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "height"));
+                int width = Convert.ToInt16(Program.INI.Read("INVOICELOGO", "width"));
                 g.InterpolationMode = InterpolationMode.High;
                 Image img = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.png");
-                g.DrawImage(img, CurrentX + ((InvoiceWidth / 2) - (companyimageheight / 2)), CurrentY, companyimageheight, companyimagewidth);
-                CurrentY += companyimagewidth;
+                g.DrawImage(img, CurrentX + ((InvoiceWidth / 2) - (width / 2)), CurrentY, width, height);
+                CurrentY += height;
             }
 
             DrawString(Program.INI.Read("COMPANY", "name"), ComHeadfont, WebPrinter.TextAlign.CENTER);
@@ -190,17 +190,17 @@ namespace TalteZa.Common
         private static void SetInvoiceHead()
         {
 
-            DateTime now = DateTime.Parse(objdata["Date"].ToString());
+            DateTime invoiceDate = DateTime.Parse(objdata["Date"].ToString());
 
             DateTime vesak;
-            if (!vesakDates.TryGetValue(now.Year, out vesak)) vesak = new DateTime(now.Year, 5, 31);
+            if (!vesakDates.TryGetValue(invoiceDate.Year, out vesak)) vesak = new DateTime(invoiceDate.Year, 5, 31);
             int yeargap = sinhalayeargap;
-            if (now < vesak)
+            if (invoiceDate < vesak)
             {
                 yeargap--;
             }
 
-            string sinhaladate = "ශ්‍රී බුද්ධ වර්ෂ " + (now.Year + yeargap).ToString() + " ක් වූ " + sinhalamonths[now.Month - 1] + " මස " + now.Day + " වන " + sinhaladays[(int)now.DayOfWeek] + " දින";
+            string sinhaladate = "ශ්‍රී බුද්ධ වර්ෂ " + (invoiceDate.Year + yeargap).ToString() + " ක් වූ " + sinhalamonths[invoiceDate.Month - 1] + " මස " + invoiceDate.Day + " වන " + sinhaladays[(int)invoiceDate.DayOfWeek] + " දින";
 
             DrawString(sinhaladate, sinhalaFont, WebPrinter.TextAlign.CENTER);
 
@@ -218,25 +218,25 @@ namespace TalteZa.Common
         private static void SetInvoiceData(PrintPageEventArgs e)
         {
 
-            int CURRENTITEMNO = 0;
+            int itemNoLeft = 0;
 
             int itemcodeLeft = 35;
 
             int nameLeft = 95;
             int namewidth = 295;
 
-            int qx = 390;
-            int priy = 50;
-            int pr = 430;
+            int qtyLeft = 390;
+            int qtyWidth = 50;
+            int priceLeft = 430;
 
-            int disy = 80;
-            int dis = 520;
-            int discy = 40;
+            int priceWidth = 80;
+            int discountPercentLeft = 520;
+            int discountPercentWidth = 40;
 
-            int subtotalx = 550;
-            int subtotaly = 70;
-            int subtotalx1 = 600;
-            int subtotaly1 = 90;
+            int discountLeft = 550;
+            int discountWidth = 70;
+            int subtotalLeft = 600;
+            int subtotalWidth = 90;
 
             Font nameFont = new Font(Program.INI.Read("BARCODECARD", "sinhalanamefont"), 9, FontStyle.Bold);
 
@@ -279,26 +279,26 @@ namespace TalteZa.Common
                         itname += bodyitem["stock_master"][namearr[l]].ToString() + " ";
                     }
 
-                    DrawString(i.ToString(), InvoiceFont, false, CURRENTITEMNO);
+                    DrawString(i.ToString(), InvoiceFont, false, itemNoLeft);
                     DrawString(bodyitem["ItemCode"].ToString(), InvoiceFont, false, itemcodeLeft);
 
 
                     int nameHeight = DrawWrappedText(itname.TrimEnd(' '), nameFont, namewidth, nameLeft, false);
 
                     // Draw Item Quantity 
-                    DrawString(bodyitem["Qty"].ToString(), InvoiceFont, false, TextAlign.CENTER, false, qx, priy);
+                    DrawString(bodyitem["Qty"].ToString(), InvoiceFont, false, TextAlign.CENTER, false, qtyLeft, qtyWidth);
 
                     // Draw Item Price
-                    DrawString(bodyitem["Price"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, pr, disy);
+                    DrawString(bodyitem["Price"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, priceLeft, priceWidth);
 
                     // Draw Item Discount
-                    DrawString((Convert.ToDouble(bodyitem["Price"].ToString()) == 0 ? 0 : ((Convert.ToDouble(bodyitem["DiscountV"].ToString())) / Convert.ToDouble(bodyitem["Price"].ToString())) * 100).ToString("0.0") + "%", InvoiceFont, false, TextAlign.RIGHT, false, dis, discy);
+                    DrawString((Convert.ToDouble(bodyitem["Price"].ToString()) == 0 ? 0 : ((Convert.ToDouble(bodyitem["DiscountV"].ToString())) / Convert.ToDouble(bodyitem["Price"].ToString())) * 100).ToString("0.0") + "%", InvoiceFont, false, TextAlign.RIGHT, false, discountPercentLeft, discountPercentWidth);
 
 
-                    DrawString(bodyitem["DiscountV"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, subtotalx, subtotaly);
+                    DrawString(bodyitem["DiscountV"].ToString(), InvoiceFont, false, TextAlign.RIGHT, true, discountLeft, discountWidth);
 
                     // Draw Item SubTotal
-                    DrawString((Convert.ToDouble(bodyitem["Price"].ToString()) - Convert.ToDouble(bodyitem["DiscountV"].ToString())).ToString(), InvoiceFont, false, TextAlign.RIGHT, true, subtotalx1, subtotaly1);
+                    DrawString((Convert.ToDouble(bodyitem["Price"].ToString()) - Convert.ToDouble(bodyitem["DiscountV"].ToString())).ToString(), InvoiceFont, false, TextAlign.RIGHT, true, subtotalLeft, subtotalWidth);
 
                     if (Convert.ToDouble(bodyitem["DiscountV"]) > 0)
                     {
@@ -350,7 +350,7 @@ namespace TalteZa.Common
 
                 DrawString(Convert.ToDouble(objdata["Total"]).ToString(), InvoiceHeadFont2, true, TextAlign.RIGHT, true, 1);
                 CurrentY += 2;
-                DrawString(Convert.ToDouble(totitemdiscount).ToString(), InvoiceHeadFont2, true, TextAlign.RIGHT, true, 1);
+                DrawString(totitemdiscount.ToString(), InvoiceHeadFont2, true, TextAlign.RIGHT, true, 1);
                 CurrentY += 2;
                 DrawString(Convert.ToDouble(objdata["NetTotal"]).ToString(), InvoiceHeadFont2, true, TextAlign.RIGHT, true, 1);
 
@@ -385,9 +385,9 @@ namespace TalteZa.Common
             barcode.Options = options;
 
             barcode.Format = BarcodeFormat.QR_CODE;
-            Bitmap qrbarcodeimg = barcode.Write(objdata["InvNo"].ToString());
+            Bitmap bitmap = barcode.Write(objdata["InvNo"].ToString());
 
-            graphic.DrawImage(qrbarcodeimg, (rightMargin) - 85, CurrentY + 5, 75, 75);
+            graphic.DrawImage(bitmap, (rightMargin) - 85, CurrentY + 5, 75, 75);
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
@@ -403,9 +403,9 @@ namespace TalteZa.Common
             barcode.Options = options;
 
             barcode.Format = BarcodeFormat.CODE_128;
-            qrbarcodeimg = barcode.Write(objdata["InvNo"].ToString());
+            bitmap = barcode.Write(objdata["InvNo"].ToString());
             CurrentY += 10;
-            graphic.DrawImage(qrbarcodeimg, CurrentX, CurrentY, (InvoiceWidth - 100), 65);
+            graphic.DrawImage(bitmap, CurrentX, CurrentY, (InvoiceWidth - 100), 65);
 
             CurrentY += (65 + 7);
             DrawLine();
@@ -478,20 +478,16 @@ namespace TalteZa.Common
         private static void TextInRect(string txt, Int32 leftadd = 10, StringAlignment align = StringAlignment.Center)
         {
 
-            string text = txt;
-
-            SizeF size = new SizeF(0.0F, 0.0F);
-
-            size = graphic.MeasureString(text, InvoiceFont);
+            SizeF size = graphic.MeasureString(txt, InvoiceFont);
 
             RectangleF layoutRect = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth,
                                                 size.Width > (InvoiceWidth - leftadd) ? (size.Width /
                                                 (InvoiceWidth - leftadd)) * (size.Height +
-                                                (size.Width > InvoiceWidth ? 10 : 10)) : size.Height
+                                                10) : size.Height
                                                 );
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            graphic.DrawString(text, InvoiceFont, Brushes.Black, layoutRect, sf);
+            graphic.DrawString(txt, InvoiceFont, Brushes.Black, layoutRect, sf);
 
 
             CurrentY += (int)layoutRect.Height;
@@ -499,15 +495,13 @@ namespace TalteZa.Common
 
         private static int DrawInBox(string text, StringAlignment align, Font font, Boolean frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0, Boolean lineheight = true)
         {
-            SizeF size = new SizeF(0.0F, 0.0F);
-            size = graphic.MeasureString(text, font);
+            SizeF size = graphic.MeasureString(text, font);
 
             RectangleF layoutRect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (float)Math.Ceiling((CurrentBottomY - (((size.Width / ((InvoiceWidth - (leftaddmar + leftadd))) + 1.0F)) * size.Height))), (newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd)), newheight > 0 ? newheight : (float)Math.Ceiling((size.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd)) * size.Height)) + hightadd);
 
             sf.LineAlignment = StringAlignment.Near;
 
             sf.Alignment = align;
-            TextFormatFlags txtflgs = TextFormatFlags.WordBreak;
 
             graphic.DrawString(text, font, Brushes.Black, layoutRect, sf);
             graphic.DrawRectangle(Pens.Blue, Rectangle.Round(layoutRect));

@@ -139,25 +139,23 @@ namespace TalteZa.Common
             DrawString("AMOUNT", InvoiceHeadFont, true, TextAlign.RIGHT);
             DrawLine();
             i = 0;
-            JToken x;
 
             if (objdata["RefInv"].ToString() != "")
             {
                 CurrentY += 5;
                 DrawString("RETURN", InvoiceHeadFont, TextAlign.CENTER);
                 DrawLine();
-                foreach (var xx in objdata["invoice_exchange"]["invoice_order_return"])
+                foreach (JToken row in objdata["invoice_exchange"]["invoice_order_return"])
                 {
-                    x = xx;
                     i++;
                     DrawString(i.ToString(), InvoiceFont, false);
-                    DrawString(x["ItemCode"]+" "+x["stock_master"]["Name"], InvoiceFont, 20);
+                    DrawString(row["ItemCode"]+" "+row["stock_master"]["Name"], InvoiceFont, 20);
                     CurrentY += 2;
-                    DrawString(x["Price"].ToString(), InvoiceFont, false, 20);
-                    DrawString("X  " + x["Qty"].ToString(), InvoiceFont, false, 80);
-                    if (Convert.ToDouble(x["Discount"]) > 0)
-                        DrawString(x["Discount"].ToString(), InvoiceFont, false, true, 120);
-                    DrawString(x["Amount"].ToString(), InvoiceFont, true, TextAlign.RIGHT, true);
+                    DrawString(row["Price"].ToString(), InvoiceFont, false, 20);
+                    DrawString("X  " + row["Qty"].ToString(), InvoiceFont, false, 80);
+                    if (Convert.ToDouble(row["Discount"]) > 0)
+                        DrawString(row["Discount"].ToString(), InvoiceFont, false, true, 120);
+                    DrawString(row["Amount"].ToString(), InvoiceFont, true, TextAlign.RIGHT, true);
                     CurrentY += 2;
                 }
                 DrawLine();
@@ -171,18 +169,17 @@ namespace TalteZa.Common
                 DrawLine();
             }
 
-            foreach (var xx in objdata["invoice_order_body"])
+            foreach (JToken row in objdata["invoice_order_body"])
             {
-                x = xx;
                 i++;
                 DrawString(i.ToString(), InvoiceFont, false);
-                DrawString(x["ItemCode"] + " " + x["stock_master"]["Name"], InvoiceFont,20);
+                DrawString(row["ItemCode"] + " " + row["stock_master"]["Name"], InvoiceFont,20);
                 CurrentY += 2;
-                DrawString(x["Price"].ToString(), InvoiceFont, false, 20);
-                DrawString("X  " + x["Qty"].ToString(), InvoiceFont, false, 80);
-                if (Convert.ToDouble(x["DiscountV"]) > 0)
-                    DrawString(x["DiscountV"].ToString(), InvoiceFont, false, true, 120);
-                DrawString(x["Total"].ToString(), InvoiceFont, true, TextAlign.RIGHT, true);
+                DrawString(row["Price"].ToString(), InvoiceFont, false, 20);
+                DrawString("X  " + row["Qty"].ToString(), InvoiceFont, false, 80);
+                if (Convert.ToDouble(row["DiscountV"]) > 0)
+                    DrawString(row["DiscountV"].ToString(), InvoiceFont, false, true, 120);
+                DrawString(row["Total"].ToString(), InvoiceFont, true, TextAlign.RIGHT, true);
                 CurrentY += 2;
             }
             DrawLine();
@@ -191,7 +188,7 @@ namespace TalteZa.Common
 
         private static void SetInvoiceFooter()
         {
-            var x = objdata["invoice_order_pay"];
+            var pay = objdata["invoice_order_pay"];
             DrawString("CASHIER-"+ objdata["user"]["firstname"], InvoiceFont, false);
             DrawString("TOTAL AMOUNT: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70);
             DrawString(Convert.ToDouble(objdata["Total"]).ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
@@ -205,30 +202,28 @@ namespace TalteZa.Common
                     DrawString(objdata["invoice_exchange"]["Total"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
                 }
             }
-            if (Convert.ToDouble(x["Delivery"]) > 0)
+            if (Convert.ToDouble(pay["Delivery"]) > 0)
             {
                 DrawString("DELIVERY CHARGE: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70);
-                DrawString(x["Delivery"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
+                DrawString(pay["Delivery"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
             }
-            if (Convert.ToDouble(x["NetTotal"]) > 0)
+            if (Convert.ToDouble(pay["NetTotal"]) > 0)
             {
                 DrawString("NET TOTAL: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70);
-                DrawString(x["NetTotal"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
+                DrawString(pay["NetTotal"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1);
             }
 
 
-            if (Convert.ToDouble(x["Cash"]) > 0)
-            { DrawString("PAID CASH: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(x["Cash"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
-            if (Convert.ToDouble(x["Card"]) > 0)
-            { DrawString("PAID CARD: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(x["Card"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
-            if (Convert.ToDouble(x["Cash"]) > 0 || Convert.ToDouble(x["Card"]) > 0)
-            { DrawString("CHANGE: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(x["Change"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
+            if (Convert.ToDouble(pay["Cash"]) > 0)
+            { DrawString("PAID CASH: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(pay["Cash"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
+            if (Convert.ToDouble(pay["Card"]) > 0)
+            { DrawString("PAID CARD: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(pay["Card"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
+            if (Convert.ToDouble(pay["Cash"]) > 0 || Convert.ToDouble(pay["Card"]) > 0)
+            { DrawString("CHANGE: Rs.", InvoiceHeadFont, false, TextAlign.RIGHT, false, 70); DrawString(pay["Change"].ToString(), InvoiceHeadFont, true, TextAlign.RIGHT, true, 1); }
 
             DrawLine();
-            string notes = "";
-            notes = Program.INI.Read("NOTE", "shop");            
-            SizeF sizef=new SizeF();
-            sizef = graphic.MeasureString(notes, InvoiceFont);
+            string notes = Program.INI.Read("NOTE", "shop");            
+            SizeF sizef = graphic.MeasureString(notes, InvoiceFont);
             RectangleF rectText = new RectangleF(CurrentX, CurrentY, InvoiceWidth, (sizef.Width / InvoiceWidth + 1f) * sizef.Height);                      
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = StringAlignment.Center;
@@ -244,7 +239,7 @@ namespace TalteZa.Common
         }
         static void qrbarcode()
         {
-            BarcodeWriter wr = new BarcodeWriter();
+            BarcodeWriter writer = new BarcodeWriter();
             ZXing.Common.EncodingOptions optionsqr = new ZXing.Common.EncodingOptions()
             {
                 Width = 75,
@@ -253,14 +248,14 @@ namespace TalteZa.Common
                 PureBarcode = false
             };
             optionsqr.Hints.Add(EncodeHintType.ERROR_CORRECTION, ErrorCorrectionLevel.H);
-            wr.Renderer = new BitmapRenderer();
-            wr.Options = optionsqr;
-            wr.Format = BarcodeFormat.QR_CODE;
-            Bitmap BitMapImg = wr.Write(objdata["InvNo"].ToString());
-            graphic.DrawImage(BitMapImg, rightMargin-85, CurrentY+5, 75,75);
-            BitMapImg.Dispose();
+            writer.Renderer = new BitmapRenderer();
+            writer.Options = optionsqr;
+            writer.Format = BarcodeFormat.QR_CODE;
+            Bitmap bitmap = writer.Write(objdata["InvNo"].ToString());
+            graphic.DrawImage(bitmap, rightMargin-85, CurrentY+5, 75,75);
+            bitmap.Dispose();
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
-            wr = new BarcodeWriter();
+            writer = new BarcodeWriter();
             ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions()
             {
                 Width = InvoiceWidth-100,
@@ -268,12 +263,12 @@ namespace TalteZa.Common
                 Margin = 0,
                 PureBarcode = true,
             };
-            wr.Options = options;
-            wr.Format = BarcodeFormat.CODE_128;
-            BitMapImg = wr.Write(objdata["InvNo"].ToString());
+            writer.Options = options;
+            writer.Format = BarcodeFormat.CODE_128;
+            bitmap = writer.Write(objdata["InvNo"].ToString());
             CurrentY += 10;
-            graphic.DrawImage(BitMapImg, CurrentX, CurrentY, InvoiceWidth-100, 65);
-            BitMapImg.Dispose();
+            graphic.DrawImage(bitmap, CurrentX, CurrentY, InvoiceWidth-100, 65);
+            bitmap.Dispose();
             CurrentY += 72;
             DrawLine();
         }

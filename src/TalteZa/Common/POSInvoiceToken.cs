@@ -139,33 +139,32 @@ namespace TalteZa.Common
         static void qrbarcode()
         {
             BarcodeWriter writer = new BarcodeWriter();
-            ZXing.Common.EncodingOptions qroptions;
 
 
             //Image generating for QR
-            qroptions = new ZXing.Common.EncodingOptions{Width = 75, Height = 75, Margin = 0, PureBarcode = false};
-            qroptions.Hints.Add(EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
+            ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions{Width = 75, Height = 75, Margin = 0, PureBarcode = false};
+            options.Hints.Add(EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
             writer.Renderer = new ZXing.Rendering.BitmapRenderer();
 
-            writer.Options = qroptions;
+            writer.Options = options;
             writer.Format = ZXing.BarcodeFormat.QR_CODE;
-            Bitmap b1 = writer.Write(objdata["InvNo"].ToString());
+            Bitmap qrBitmap = writer.Write(objdata["InvNo"].ToString());
             
-            graphic.DrawImage(b1, rightMargin - 85, CurrentY + 5, 75, 75);
-            b1.Dispose();
+            graphic.DrawImage(qrBitmap, rightMargin - 85, CurrentY + 5, 75, 75);
+            qrBitmap.Dispose();
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
             writer = new BarcodeWriter();
-            qroptions = new ZXing.Common.EncodingOptions { Width = InvoiceWidth - 100, Height = 75, Margin = 0, PureBarcode = true};
+            options = new ZXing.Common.EncodingOptions { Width = InvoiceWidth - 100, Height = 75, Margin = 0, PureBarcode = true};
             
-            writer.Options = qroptions;
+            writer.Options = options;
             writer.Format = BarcodeFormat.CODE_128;
 
-            Bitmap b2 = writer.Write(objdata["InvNo"].ToString());
+            Bitmap barcodeBitmap = writer.Write(objdata["InvNo"].ToString());
 
             CurrentY += 10;
-            graphic.DrawImage(b2, CurrentX, CurrentY, InvoiceWidth - 100, 65);
-            b2.Dispose();
+            graphic.DrawImage(barcodeBitmap, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            barcodeBitmap.Dispose();
             CurrentY += 72;
 
             DrawLine();
