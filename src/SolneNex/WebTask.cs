@@ -101,9 +101,9 @@ namespace SolneNex
            
                 try
                 {
-                    using (FileStream hostFileStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + "data\\smslog.txt", FileMode.Append, FileAccess.Write))
-                    using (StreamWriter nputStreamWriter = new StreamWriter(hostFileStream))
-                        nputStreamWriter.WriteLine("[" + DateTime.Now + "] " + txt);
+                    using (FileStream logFileStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + "data\\smslog.txt", FileMode.Append, FileAccess.Write))
+                    using (StreamWriter logWriter = new StreamWriter(logFileStream))
+                        logWriter.WriteLine("[" + DateTime.Now + "] " + txt);
 
                 }
 

@@ -53,7 +53,7 @@ namespace WebPrinter
         private static int i = 0;
         private static StringFormat sf = new StringFormat();
         private static int leftaddmar = 0;
-        private static string[] marr = new string[] {"5000", "1000", "500", "100", "50", "20", "10", "5", "2", "1"};
+        private static string[] denominations = new string[] {"5000", "1000", "500", "100", "50", "20", "10", "5", "2", "1"};
 
         public static void PrintPOSInvoice(byte p)
         {
@@ -107,13 +107,13 @@ namespace WebPrinter
         private static void SetInvoiceData(PrintPageEventArgs e)
         {
             CurrentY += 2;
-            for (int i = 0; i < marr.Length; i++)
+            for (int i = 0; i < denominations.Length; i++)
             {
-                DrawString(marr[i], InvTitleFont, false, TextAlign.LEFT, false, 0, 0, InvoiceWidth / 3-40);
+                DrawString(denominations[i], InvTitleFont, false, TextAlign.LEFT, false, 0, 0, InvoiceWidth / 3-40);
                 DrawString("X", InvTitleFont, false, TextAlign.CENTER,false, InvoiceWidth / 3-30, 0,20);
-                DrawString(objdata["M" + marr[i]].ToString(), InvTitleFont, false, TextAlign.CENTER, false, InvoiceWidth / 3 , 0, 40);
+                DrawString(objdata["M" + denominations[i]].ToString(), InvTitleFont, false, TextAlign.CENTER, false, InvoiceWidth / 3 , 0, 40);
                 DrawString("=", InvTitleFont, false, TextAlign.CENTER, false, InvoiceWidth / 3 * 2-40, 0,20);
-                DrawString((Convert.ToInt16(marr[i]) * Convert.ToInt16(objdata["M" + marr[i]].ToString())).ToString(), InvTitleFont, true, TextAlign.RIGHT, true);
+                DrawString((Convert.ToInt16(denominations[i]) * Convert.ToInt16(objdata["M" + denominations[i]].ToString())).ToString(), InvTitleFont, true, TextAlign.RIGHT, true);
                 CurrentY += 2; 
             }
             DrawLine();
@@ -145,16 +145,16 @@ namespace WebPrinter
             barcode.Renderer = new ZXing.Rendering.BitmapRenderer();
             barcode.Options = options;
             barcode.Format = ZXing.BarcodeFormat.QR_CODE;
-            Bitmap ImageBitmap = barcode.Write(txtcode);
-            graphic.DrawImage(ImageBitmap, rightMargin - 40, CurrentY + 10, 20, 20);
+            Bitmap bitmap = barcode.Write(txtcode);
+            graphic.DrawImage(bitmap, rightMargin - 40, CurrentY + 10, 20, 20);
 
             barcode = new BarcodeWriter();
             options = new ZXing.Common.EncodingOptions { Width = 200, Height = 20, Margin = 0, PureBarcode = true };
             barcode.Options = options;
             barcode.Format = ZXing.BarcodeFormat.CODE_128;
-            ImageBitmap = barcode.Write(txtcode);
+            bitmap = barcode.Write(txtcode);
             CurrentY += 10;
-            graphic.DrawImage(ImageBitmap, CurrentX + leftaddmar, CurrentY, 150, 20);
+            graphic.DrawImage(bitmap, CurrentX + leftaddmar, CurrentY, 150, 20);
         }
 
         private static void barcode(string txtcode)
@@ -165,17 +165,17 @@ namespace WebPrinter
             barcode.Renderer = new ZXing.Rendering.BitmapRenderer();
             barcode.Options = options;
             barcode.Format = ZXing.BarcodeFormat.QR_CODE;
-            Bitmap ImageBitmap = barcode.Write(txtcode);
-            graphic.DrawImage(ImageBitmap, rightMargin - 200, CurrentY + 5, 75, 75);
+            Bitmap bitmap = barcode.Write(txtcode);
+            graphic.DrawImage(bitmap, rightMargin - 200, CurrentY + 5, 75, 75);
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
             barcode = new BarcodeWriter();
             options = new ZXing.Common.EncodingOptions { Width = InvoiceWidth - 100, Height = 75, Margin = 0, PureBarcode = true };
             barcode.Options = options;
             barcode.Format = ZXing.BarcodeFormat.CODE_128;
-            ImageBitmap = barcode.Write(txtcode);
+            bitmap = barcode.Write(txtcode);
             CurrentY += 10;
-            graphic.DrawImage(ImageBitmap, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            graphic.DrawImage(bitmap, CurrentX, CurrentY, InvoiceWidth - 100, 65);
             CurrentY += 72;
         }
 
@@ -279,12 +279,10 @@ namespace WebPrinter
 
         private static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0)
         {
-            SizeF strSize = new SizeF();
-            strSize = graphic.MeasureString(text, font);
+            SizeF strSize = graphic.MeasureString(text, font);
             RectangleF newRect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (float)Math.Ceiling(CurrentBottomY - (strSize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * strSize.Height), InvoiceWidth - (leftaddmar + leftadd), (float)Math.Ceiling((strSize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * strSize.Height) + hightadd);
             sf.LineAlignment = StringAlignment.Far;
             sf.Alignment = align;
-            System.Windows.Forms.TextFormatFlags flag = System.Windows.Forms.TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, newRect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(newRect));
             if (!frombottom) CurrentY += (int)newRect.Height; else CurrentBottomY -= (int)newRect.Height;

@@ -68,7 +68,7 @@ namespace TalteZa.Common
            private static int page = 1;           
            private static int skip = 0;
            private static bool skipbody = false;
-           private static string[] namearr = Program.INI.Read("INVOICEITEM", "name").ToString().Split('|');
+           private static string[] namearr = Program.INI.Read("INVOICEITEM", "name").Split('|');
            private static int showitemcode = Convert.ToInt16(Program.INI.Read("INVOICEITEM", "itemcode"));
            
            
@@ -85,7 +85,7 @@ namespace TalteZa.Common
             printd.PrintPreviewControl.AutoZoom = false;
             printd.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             printd.PrintPreviewControl.Zoom = 1.0; 
-            System.Drawing.Printing.PaperSize ps = new System.Drawing.Printing.PaperSize("MyCustomPage", (int)(Convert.ToInt16(Program.INI.Read("INVOICEPAGE", "width"))), Convert.ToInt32(Program.INI.Read("INVOICEPAGE", "height")));
+            System.Drawing.Printing.PaperSize ps = new System.Drawing.Printing.PaperSize("MyCustomPage", Convert.ToInt16(Program.INI.Read("INVOICEPAGE", "width")), Convert.ToInt32(Program.INI.Read("INVOICEPAGE", "height")));
             printdoc.DefaultPageSettings.PaperSize = ps;
             printd.Document = printdoc;
             printdoc.PrinterSettings.PrinterName = Program.printerbill;
@@ -297,7 +297,7 @@ namespace TalteZa.Common
                     graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd, CurrentY);
                     break;
                 case TextAlign.CENTER:
-                    graphic.DrawString(text, font, BlueBrush, CurrentX + (int)(((InvoiceWidth) - (int)graphic.MeasureString(text, font).Width) / 2), CurrentY);
+                    graphic.DrawString(text, font, BlueBrush, CurrentX + (InvoiceWidth - (int)graphic.MeasureString(text, font).Width) / 2, CurrentY);
                     break;
                 case TextAlign.RIGHT:
                     graphic.DrawString(ismoney ? string.Format("{0:0.00}", Convert.ToDouble(text)) : text, font, BlackBrush, rightMargin - leftadd - (int)graphic.MeasureString(ismoney ? string.Format("{0:0.00}", Convert.ToDouble(text)) : text, font).Width, CurrentY);
@@ -325,20 +325,17 @@ namespace TalteZa.Common
 
         private static void TextInRect(string txt,int leftadd=10,StringAlignment align=StringAlignment.Center)
         {
-            string invtext = txt;
-            SizeF tsize = new SizeF();
-            tsize = graphic.MeasureString(invtext, InvoiceFont);
-            RectangleF textLabel = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth, tsize.Width > InvoiceWidth-leftadd ? ((tsize.Width / (InvoiceWidth-leftadd)) * (tsize.Height + (tsize.Width > InvoiceWidth ? 10 : 10))) : tsize.Height);  //set rectangular bounds. 
+            SizeF tsize = graphic.MeasureString(txt, InvoiceFont);
+            RectangleF textLabel = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth, tsize.Width > InvoiceWidth-leftadd ? ((tsize.Width / (InvoiceWidth-leftadd)) * (tsize.Height + 10)) : tsize.Height);  //set rectangular bounds. 
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;                
-            graphic.DrawString(invtext, InvoiceFont, Brushes.Black, textLabel, sf);
+            graphic.DrawString(txt, InvoiceFont, Brushes.Black, textLabel, sf);
             CurrentY += (int)textLabel.Height;
         }
 
         private static void DrawBox(int x, int y,int w, int h)
         {
-            Pen pen = Pens.Black;
-            graphic.DrawRectangle(pen, x , y, w, h);
+            graphic.DrawRectangle(Pens.Black, x , y, w, h);
         }
 
 

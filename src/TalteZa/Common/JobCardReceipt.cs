@@ -50,7 +50,7 @@ namespace TalteZa.Common
         private static int skip = 0;
         private static bool skipbody = false;
 
-        private static string[] namearr = Convert.ToString(WebPrinter.Program.INI.Read("INVOICEITEM", "name")).Split('|');
+        private static string[] namearr = WebPrinter.Program.INI.Read("INVOICEITEM", "name").Split('|');
         private static int showitemcode = Convert.ToInt16(WebPrinter.Program.INI.Read("INVOICEITEM", "itemcode"));
         private static StringFormat sf = new StringFormat();
 
@@ -169,10 +169,9 @@ namespace TalteZa.Common
 
             DrawLine();
 
-            JToken cus;
             if (objdata["CusID"].ToString() != "")
             {
-                cus = objdata["customer"];
+                JToken cus = objdata["customer"];
                 DrawString(cus["Name"].ToString(), InvoiceFont, true);
                 if (cus["Address"].ToString() != "") DrawString(cus["Address"].ToString(), InvoiceFont, true);
                 if (cus["Tp"].ToString() != "") DrawString(cus["Tp"].ToString(), InvoiceFont, true);
@@ -206,7 +205,6 @@ namespace TalteZa.Common
             else
             {
                 e.HasMorePages = false;
-                JToken cashpay = objdata["invoice_pay"];
                 DrawString("TOTAL AMOUNT Rs.", InvoiceHeadFont, true, TextAlign.CENTER);
                 DrawString(Convert.ToDouble(objdata["EstimateValue"]).ToString(), InvTitleFont, true, TextAlign.CENTER, true, 1);
 
@@ -240,25 +238,24 @@ namespace TalteZa.Common
             barcodeWriter.Renderer = new ZXing.Rendering.BitmapRenderer();
             barcodeWriter.Options = options;
             barcodeWriter.Format = ZXing.BarcodeFormat.QR_CODE;
-            Bitmap res = barcodeWriter.Write(objdata["InvNo"].ToString());
-            graphic.DrawImage(res, rightMargin - 85, CurrentY + 5, 75, 75);
+            Bitmap bitmap = barcodeWriter.Write(objdata["InvNo"].ToString());
+            graphic.DrawImage(bitmap, rightMargin - 85, CurrentY + 5, 75, 75);
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
 
             barcodeWriter = new ZXing.BarcodeWriter();
-            var options2 = new ZXing.Common.EncodingOptions
+            options = new ZXing.Common.EncodingOptions
             {
                 Width = InvoiceWidth - 100,
                 Height = 75,
                 Margin = 0,
                 PureBarcode = true
             };
-            options = options2;
             barcodeWriter.Options = options;
             barcodeWriter.Format = ZXing.BarcodeFormat.CODE_128;
-            res = barcodeWriter.Write(objdata["InvNo"].ToString());
+            bitmap = barcodeWriter.Write(objdata["InvNo"].ToString());
             CurrentY += 10;
-            graphic.DrawImage(res, CurrentX, CurrentY, InvoiceWidth - 100, 65);
+            graphic.DrawImage(bitmap, CurrentX, CurrentY, InvoiceWidth - 100, 65);
             CurrentY += 72;
             DrawLine();
         }
@@ -319,20 +316,17 @@ namespace TalteZa.Common
         }
         private static void TextInRect(string txt, int leftadd = 10, StringAlignment align = StringAlignment.Center)
         {
-            string text = txt;
-            SizeF textSize = new SizeF();
-            textSize = graphic.MeasureString(text, InvoiceFont);
+            SizeF textSize = graphic.MeasureString(txt, InvoiceFont);
 
-            RectangleF rect = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth, (textSize.Width > (InvoiceWidth - leftadd) ? (textSize.Width / (InvoiceWidth - leftadd)) * (textSize.Height + (textSize.Width > InvoiceWidth ? 10 : 10)) : textSize.Height));
+            RectangleF rect = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth, (textSize.Width > (InvoiceWidth - leftadd) ? (textSize.Width / (InvoiceWidth - leftadd)) * (textSize.Height + 10) : textSize.Height));
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            graphic.DrawString(text, InvoiceFont, System.Drawing.Brushes.Black, rect, sf);
+            graphic.DrawString(txt, InvoiceFont, System.Drawing.Brushes.Black, rect, sf);
             CurrentY += (int)rect.Height;
         }
         private static void DrawBox(int x, int y, int w, int h)
         {
-            Pen p = System.Drawing.Pens.Black;
-            graphic.DrawRectangle(p, x, y, w, h);
+            graphic.DrawRectangle(System.Drawing.Pens.Black, x, y, w, h);
         }
     }
 

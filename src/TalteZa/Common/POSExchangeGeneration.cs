@@ -156,11 +156,9 @@ namespace TalteZa.Common
             qrbarcode();
 
             //Print Note
-            string sNote = "";
-            sNote = Program.INI.Read("NOTE", "exchange");
+            string sNote = Program.INI.Read("NOTE", "exchange");
 
-            SizeF tsize = new SizeF();
-            tsize = graphic.MeasureString(sNote, InvoiceFont);
+            SizeF tsize = graphic.MeasureString(sNote, InvoiceFont);
             RectangleF textLabel = new RectangleF(CurrentX, CurrentY, InvoiceWidth, ((tsize.Width / InvoiceWidth) + 1) * tsize.Height);  //set rectangular bounds. 
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = StringAlignment.Center;
@@ -256,7 +254,7 @@ namespace TalteZa.Common
                     graphic.DrawString(text, font, BlackBrush, leftMargin + leftadd, CurrentY);
                     break;
                 case TextAlign.CENTER:
-                    graphic.DrawString(text, font, BlueBrush, CurrentX + (int)(((InvoiceWidth) - (int)graphic.MeasureString(text, font).Width) / 2), CurrentY);
+                    graphic.DrawString(text, font, BlueBrush, CurrentX + (InvoiceWidth - (int)graphic.MeasureString(text, font).Width) / 2, CurrentY);
                     break;
                 case TextAlign.RIGHT:
                     graphic.DrawString(ismoney ? string.Format("{0:0.00}", Convert.ToDouble(text)) : text, font, BlackBrush, rightMargin - leftadd - (int)graphic.MeasureString(ismoney ? string.Format("{0:0.00}", Convert.ToDouble(text)) : text, font).Width, CurrentY);

@@ -45,7 +45,7 @@ namespace TalteZa.Common
 		private static int i = 0, page = 1, skip = 0;
 		private static bool skipbody = false;
 
-		private static String[] namearr = Program.INI.Read("INVOICEITEM", "name").ToString().Split('|');
+		private static String[] namearr = Program.INI.Read("INVOICEITEM", "name").Split('|');
 		private static int showitemcode = Convert.ToInt16(Program.INI.Read("INVOICEITEM", "itemcode"));
 
 		private static StringFormat sf = new StringFormat();
@@ -178,9 +178,7 @@ namespace TalteZa.Common
 		{
 			CurrentY += 2;
 			int leftaddint = invw == 2 ? 0 : 20;
-			int leftaddsub = invw == 2 ? 20 : 50;
 
-			int leftaddint2 = invw == 2 ? 0 : 20;
 			int leftaddsub2 = invw == 2 ? 90 : 120;
 
 
@@ -269,15 +267,15 @@ namespace TalteZa.Common
 			}
 			DrawLine();
 
-			string csbillno = Program.INI.Read("NOTE", "billno");
-			if (csbillno == "on")
+			string note = Program.INI.Read("NOTE", "billno");
+			if (note == "on")
 			{
 				DrawString(objdata["InvNo"].ToString(), InvTitleFont,true, TextAlign.CENTER, false, 0);
 				DrawLine();
 			}
 
-            string csdisable = Program.INI.Read("NOTE", "sinhaladisount");
-            if (csdisable == "1" && totdis > 0)
+            string sinhala = Program.INI.Read("NOTE", "sinhaladisount");
+            if (sinhala == "1" && totdis > 0)
             {
                 CurrentY += 5;
                 DrawString("ඔබට ලබාදුන් මුලු වට්ටම", InvoiceHeadFont, false, TextAlign.CENTER, false, 70);
@@ -313,27 +311,27 @@ namespace TalteZa.Common
 
 		private static void qrbarcode()
 		{
-			var QR = new BarcodeWriter();
+			var writer = new BarcodeWriter();
 			EncodingOptions options = new EncodingOptions { Width = 75, Height = 75, Margin = 0, PureBarcode = false };
 			options.Hints.Add(EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
-			QR.Renderer = new ZXing.Rendering.BitmapRenderer();
-			QR.Options = options;
-			QR.Format = BarcodeFormat.QR_CODE;
+			writer.Renderer = new ZXing.Rendering.BitmapRenderer();
+			writer.Options = options;
+			writer.Format = BarcodeFormat.QR_CODE;
 
-			Bitmap bm = QR.Write(objdata["LabNo"].ToString());
-			graphic.DrawImage(bm, (rightMargin - 85), (CurrentY + 5),  75, 75);
-			bm.Dispose();
+			Bitmap bitmap = writer.Write(objdata["LabNo"].ToString());
+			graphic.DrawImage(bitmap, (rightMargin - 85), (CurrentY + 5),  75, 75);
+			bitmap.Dispose();
 			DrawLineVertical((rightMargin - 100), CurrentY,  85);
 
 
-			QR = new BarcodeWriter();
+			writer = new BarcodeWriter();
 			options = new EncodingOptions { Width = InvoiceWidth - 100, Height = 75, Margin = 0, PureBarcode = true };
-			QR.Options = options;
-			QR.Format = BarcodeFormat.CODE_128;
-			bm = QR.Write(objdata["LabNo"].ToString());
+			writer.Options = options;
+			writer.Format = BarcodeFormat.CODE_128;
+			bitmap = writer.Write(objdata["LabNo"].ToString());
 			CurrentY += 10;
-			graphic.DrawImage(bm, CurrentX,(CurrentY), InvoiceWidth - 100, 65);
-			bm.Dispose();
+			graphic.DrawImage(bitmap, CurrentX,(CurrentY), InvoiceWidth - 100, 65);
+			bitmap.Dispose();
 			CurrentY += 72;
 
 			DrawLine();
@@ -398,16 +396,13 @@ namespace TalteZa.Common
 		private static void TextInRect(string txt, int leftadd = 10, StringAlignment align = StringAlignment.Center)
 		{
 			
-			string txt2 = txt;
-			SizeF stringSize = new SizeF();
-
-			stringSize = graphic.MeasureString(txt2, InvoiceFont);
+			SizeF stringSize = graphic.MeasureString(txt, InvoiceFont);
 				RectangleF rectF = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth,
-				  stringSize.Width > (InvoiceWidth - leftadd) ? stringSize.Width / (InvoiceWidth - leftadd) * (stringSize.Height + (stringSize.Width > InvoiceWidth ? 10 : 10)) : stringSize.Height);
+				  stringSize.Width > (InvoiceWidth - leftadd) ? stringSize.Width / (InvoiceWidth - leftadd) * (stringSize.Height + 10) : stringSize.Height);
 
 				sf.LineAlignment = StringAlignment.Center;
 				sf.Alignment = align;
-				graphic.DrawString(txt2, InvoiceFont, Brushes.Black, rectF, sf);
+				graphic.DrawString(txt, InvoiceFont, Brushes.Black, rectF, sf);
 				CurrentY += (int)rectF.Height;
 		}
 

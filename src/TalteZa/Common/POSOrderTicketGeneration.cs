@@ -297,14 +297,12 @@ namespace TalteZa.Common
             graphic.DrawLine(BlackPen2, CurrentX, y, rightMargin, y);
         }
 
-        private static void TextInRect(string txt, Font font, int leftadd = 10, StringAlignment align = StringAlignment.Center, bool lineadd = true,int ra=0)
+        private static void TextInRect(string txt, Font font, int leftadd = 10, StringAlignment align = StringAlignment.Center, bool lineadd = true,int rightadd=0)
         {
             string gtext = txt.Replace("  ", " ");
-            SizeF size = new SizeF();
+            SizeF size = graphic.MeasureString(gtext, font);
 
-            size = graphic.MeasureString(gtext, font);
-
-            RectangleF rect = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth - (ra + leftadd), size.Width > InvoiceWidth - (leftadd + ra) ? (size.Width / (InvoiceWidth - (leftadd + ra))) * (size.Height + ((size.Width > InvoiceWidth - (leftadd + ra)) ? 15 : 15)) : size.Height);
+            RectangleF rect = new RectangleF(CurrentX + leftadd, CurrentY, InvoiceWidth - (rightadd + leftadd), size.Width > InvoiceWidth - (leftadd + rightadd) ? (size.Width / (InvoiceWidth - (leftadd + rightadd))) * (size.Height + 15) : size.Height);
 
                 sf.LineAlignment = StringAlignment.Near;
                 sf.Alignment = align;
@@ -316,8 +314,7 @@ namespace TalteZa.Common
 
         private static void DrawBox(int x,int y,int w, int h)
         {
-            Pen p1 = Pens.Black;
-            graphic.DrawRectangle(p1, x, y, w, h);
+            graphic.DrawRectangle(Pens.Black, x, y, w, h);
 
         }
         #endregion
