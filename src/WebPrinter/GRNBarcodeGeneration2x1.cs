@@ -103,12 +103,12 @@ namespace WebPrinter
             CurrentX = CurrentX + cardleft;
             DrawString("IMPORT AND DESTRIBUTE BY", InvoiceFont4bold, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / countinline + (cardleft - cardright));
             DrawString(Program.INI.Read("COMPANY", "name"), InvoiceFont2, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / countinline + (cardleft - cardright));
-            JToken token = objdata["stock_master"];
-            DrawInBox(token["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright), 25);
-            barcode(token["ItemCode"].ToString(), (InvoiceWidth / countinline) - (cardleft + cardright) - 60, barcodeheight, 0, false);
+            JToken stock = objdata["stock_master"];
+            DrawInBox(stock["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright), 25);
+            barcode(stock["ItemCode"].ToString(), (InvoiceWidth / countinline) - (cardleft + cardright) - 60, barcodeheight, 0, false);
             CurrentY = CurrentY + 2;
-            DrawString((token["ManufactureDate"].ToString() == "YES") ? "M.F.D " + DateTime.Parse(objdata["ManufactureDate"].ToString()).ToString("yyyy MMM dd").ToUpper() : "-", InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright));
-            DrawString((token["Expire"].ToString() == "YES") ? "E.X.D " + DateTime.Parse(objdata["ExpirDate"].ToString()).ToString("yyyy MMM dd").ToUpper() : "-", InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright));
+            DrawString((stock["ManufactureDate"].ToString() == "YES") ? "M.F.D " + DateTime.Parse(objdata["ManufactureDate"].ToString()).ToString("yyyy MMM dd").ToUpper() : "-", InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright));
+            DrawString((stock["Expire"].ToString() == "YES") ? "E.X.D " + DateTime.Parse(objdata["ExpirDate"].ToString()).ToString("yyyy MMM dd").ToUpper() : "-", InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / countinline - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, false, TextAlign.RIGHT, true, 0, 0, InvoiceWidth/countinline - (cardleft + cardright));
             DrawString(objdata["ItemCode"].ToString(), InvoiceFont4bold, false, TextAlign.CENTER, false, 0, 0, (InvoiceWidth / countinline) - (cardleft + cardright) - 50);
             CurrentY = topMargin + cardtop;
@@ -124,25 +124,24 @@ namespace WebPrinter
             barcodeWriter.Options = encodingOptions;
             barcodeWriter.Format = BarcodeFormat.QR_CODE;
             Bitmap barcodeImage = barcodeWriter.Write(txtcode);
-            graphic.DrawImage((Image)barcodeImage, rightMargin - 50, CurrentY + 5, 40, 40);
+            graphic.DrawImage(barcodeImage, rightMargin - 50, CurrentY + 5, 40, 40);
             barcodeWriter = new BarcodeWriter();
             encodingOptions = new EncodingOptions() { Width = 150, Height = 25, Margin = 0, PureBarcode = true };
             barcodeWriter.Options = encodingOptions;
             barcodeWriter.Format = BarcodeFormat.CODE_128;
             barcodeImage = barcodeWriter.Write(txtcode);
             CurrentY = CurrentY + 10;
-            graphic.DrawImage((Image)barcodeImage, CurrentX + leftaddmar, CurrentY, 150, 25);
+            graphic.DrawImage(barcodeImage, CurrentX + leftaddmar, CurrentY, 150, 25);
         }
 
         private static void barcode(string txtcode, int w, int h, int cx = 0, bool lineheight = true)
         {
             var barcodeWriter = new BarcodeWriter();
-            barcodeWriter = new BarcodeWriter();
             EncodingOptions encodingOptions = new EncodingOptions() { Width = w, Height = h, Margin = 0, PureBarcode = true };
             barcodeWriter.Options = encodingOptions;
             barcodeWriter.Format = BarcodeFormat.CODE_128;
             Bitmap barcodeImage = barcodeWriter.Write(txtcode);
-            graphic.DrawImage((Image)barcodeImage, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            graphic.DrawImage(barcodeImage, cx == 0 ? CurrentX : cx, CurrentY, w, h);
             barcodeImage.Dispose();
             if (lineheight == true)
                 CurrentY = CurrentY + h;
@@ -258,16 +257,14 @@ namespace WebPrinter
         }
         private static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0)
         {
-            SizeF psize = new SizeF();
-            psize = graphic.MeasureString(text, font);
+            SizeF textSize = graphic.MeasureString(text, font);
 
             RectangleF rect = new RectangleF(CurrentX + leftaddmar + leftadd,
-                        frombottom == false ? CurrentY : (float)Math.Ceiling(CurrentBottomY - ((psize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * psize.Height)),
-                        newwidth > 0 ? newwidth : (InvoiceWidth - (leftaddmar + leftadd)), (newheight > 0 ? newheight : (float)Math.Ceiling((psize.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd)) + 1) * psize.Height) + hightadd));
+                        frombottom == false ? CurrentY : (float)Math.Ceiling(CurrentBottomY - ((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * textSize.Height)),
+                        newwidth > 0 ? newwidth : (InvoiceWidth - (leftaddmar + leftadd)), (newheight > 0 ? newheight : (float)Math.Ceiling((textSize.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd)) + 1) * textSize.Height) + hightadd));
 
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));
             if (frombottom == false)

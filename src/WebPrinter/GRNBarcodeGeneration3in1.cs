@@ -115,15 +115,15 @@ namespace WebPrinter
             CurrentX += cardleft;
             using (Font headfont = new Font("Calibri", Single.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold)) DrawString(Program.INI.Read("COMPANY", "name"), headfont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             //string------
-            JToken stockm = objdata["stock_master"];
-            DrawInBox(stockm["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright), 25);
+            JToken stock = objdata["stock_master"];
+            DrawInBox(stock["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright), 25);
 
-            barcode(stockm["ItemCode"].ToString(), InvoiceWidth / 3 - (cardleft + cardright) - 50, barcodeheight, 0, false);
+            barcode(stock["ItemCode"].ToString(), InvoiceWidth / 3 - (cardleft + cardright) - 50, barcodeheight, 0, false);
             CurrentY += barcodeheight + 2;
-            DrawString(stockm["AltItemCode"].ToString(), InvoiceFont4bold, false, TextAlign.LEFT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
+            DrawString(stock["AltItemCode"].ToString(), InvoiceFont4bold, false, TextAlign.LEFT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             CurrentY -= barcodeheight + 2;
             CurrentY += 2;
-            DrawString(stockm["ItemCode"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
+            DrawString(stock["ItemCode"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             CurrentY = topMargin + cardtop;
             CurrentX -= cardleft;
@@ -153,7 +153,6 @@ namespace WebPrinter
         private static void barcode(string txtcode, int w, int h, int cx = 0, bool lineheight = true)
         {
             ZXing.BarcodeWriter barcodewriter = new ZXing.BarcodeWriter();
-            barcodewriter = new ZXing.BarcodeWriter();
             ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions() { Width = w, Height = h, Margin = 0, PureBarcode = true };
             barcodewriter.Options = options;
             barcodewriter.Format = ZXing.BarcodeFormat.CODE_128;
@@ -274,12 +273,10 @@ namespace WebPrinter
 
         private static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0)
         {
-            SizeF sizef = new SizeF();
-            sizef = graphic.MeasureString(text, font);
+            SizeF sizef = graphic.MeasureString(text, font);
             RectangleF rectf = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (float)Math.Ceiling(CurrentBottomY - ((sizef.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * sizef.Height)), newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd), newheight > 0 ? newheight : (float)Math.Ceiling(((sizef.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd)) + 1) * sizef.Height)) + hightadd);
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rectf, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rectf));
             if (!frombottom)

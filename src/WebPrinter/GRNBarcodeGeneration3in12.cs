@@ -138,9 +138,9 @@ namespace WebPrinter
             using (Font headfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODECARD", "headfontsize")), FontStyle.Bold)) DrawString(Program.INI.Read("COMPANY", "name"), headfont, true, TextAlign.CENTER, false, 0, 0, InvoiceWidth / Program.barcodecount - (cardleft + cardright));
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "company"));
 
-            JToken ii = objdata["stock_master"];
+            JToken stock = objdata["stock_master"];
 
-            barcode(ii["ItemCode"].ToString(), (InvoiceWidth / Program.barcodecount) - (cardleft + cardright) - 40, barcodeheight, CurrentX + 20, false);
+            barcode(stock["ItemCode"].ToString(), (InvoiceWidth / Program.barcodecount) - (cardleft + cardright) - 40, barcodeheight, CurrentX + 20, false);
             CurrentY += barcodeheight + 2;
 
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "barcode"));
@@ -148,11 +148,11 @@ namespace WebPrinter
 
             CurrentY += Convert.ToInt16(Program.INI.Read("BARCODEITEMGAP", "price"));
 
-            string[] arrs = Program.INI.Read("BARCODEITEM", "name").ToString().Split('|');
+            string[] namearr = Program.INI.Read("BARCODEITEM", "name").Split('|');
             string itemname = "";
-            for (int ii1 = 0; ii1 < arrs.Length; ii1++)
+            for (int j = 0; j < namearr.Length; j++)
             {
-                itemname += ii[arrs[ii1]].ToString() + " ";
+                itemname += stock[namearr[j]].ToString() + " ";
             }
 
             int width;
@@ -162,7 +162,7 @@ namespace WebPrinter
 
             int currenty = CurrentY;
             CurrentY = topMargin + cardtop;
-            if (Program.INI.Read("BARCODEITEM", "costcodeadd").ToString() == "1")
+            if (Program.INI.Read("BARCODEITEM", "costcodeadd") == "1")
                 using (Font costfont = new Font("Calibri", float.Parse(Program.INI.Read("BARCODEITEMFONTSIZE", "costcode")), FontStyle.Bold)) DrawRotatedTextAt(objdata["SupID"].ToString().Replace("SUP", "").TrimStart('0'), TextAlignRotated.TOPLEFT, costfont, 0);
 
             CurrentY = currenty;
@@ -196,7 +196,6 @@ namespace WebPrinter
         static void barcode(string txtcode, int w, int h, int cx = 0, bool lineheight = true)
         {
             var writer = new BarcodeWriter();
-            writer = new BarcodeWriter();            
             var encodingOptions1 = new EncodingOptions { Width = w * 3, Height = h * 3, Margin = 0, PureBarcode = true, NoPadding = true };
             writer.Options = encodingOptions1;
             writer.Format = BarcodeFormat.CODE_128;
@@ -312,15 +311,12 @@ namespace WebPrinter
         #region Box Drawing
         static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0)
         {
-            SizeF one_letter_size = new SizeF();
-            one_letter_size = graphic.MeasureString(text, font);
-            RectangleF rect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (int)Math.Ceiling(CurrentBottomY - ((((one_letter_size.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * one_letter_size.Height))),
-                newwidth > 0 ? ((int)newwidth) : (InvoiceWidth - (leftaddmar + leftadd) + 0), newheight > 0 ? newheight : ((int)Math.Ceiling(((one_letter_size.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd))) + 1) * one_letter_size.Height)) + hightadd);
+            SizeF textSize = graphic.MeasureString(text, font);
+            RectangleF rect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (int)Math.Ceiling(CurrentBottomY - ((((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * textSize.Height))),
+                newwidth > 0 ? newwidth : (InvoiceWidth - (leftaddmar + leftadd)), newheight > 0 ? newheight : ((int)Math.Ceiling(((textSize.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd))) + 1) * textSize.Height)) + hightadd);
 
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-
-            var flags = TextFormatFlags.WordBreak;
 
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));

@@ -112,21 +112,21 @@ namespace WebPrinter
         static void PackMid(JObject obj)
         {
             CurrentX = CurrentX + cardleft;
-            string invcode = "";
+            string location = "";
             if (obj["lab_request"]["BranchID"].ToString() == "main")
             {
-                invcode = objdata["company"]["Name"].ToString();
+                location = objdata["company"]["Name"].ToString();
             }
             else
             {
-                invcode = obj["lab_request"]["branch"]["ShortName"].ToString();
+                location = obj["lab_request"]["branch"]["ShortName"].ToString();
             }
             if (obj["lab_request"]["CenterID"].ToString() != "0")
             {
-                invcode = obj["lab_request"]["collection_center"]["ShortName"].ToString();
+                location = obj["lab_request"]["collection_center"]["ShortName"].ToString();
             }
             DrawString(obj["lab_request"]["patient"]["Title"].ToString() + " " + obj["lab_request"]["patient"]["Name"].ToString(), InvoiceFont4bold, leftadd: 0, leftm: 0, newwidth: 0);
-            DrawString(obj["lab_request"]["patient"]["Age"].ToString() + " " + obj["lab_request"]["patient"]["DMY"].ToString() + " " + obj["lab_request"]["patient"]["Gender"].ToString() + " - " + invcode, InvoiceFont4bold, leftadd: 0, leftm: 0, newwidth: 0);
+            DrawString(obj["lab_request"]["patient"]["Age"].ToString() + " " + obj["lab_request"]["patient"]["DMY"].ToString() + " " + obj["lab_request"]["patient"]["Gender"].ToString() + " - " + location, InvoiceFont4bold, leftadd: 0, leftm: 0, newwidth: 0);
             DrawString(obj["Tube"].ToString(), InvoiceFont4bold, leftadd: 0, leftm: 0, newwidth: 0);
             DrawString(obj["TestCode"].ToString(), InvoiceFont4bold, leftadd: 0, leftm: 0, newwidth: 0);
             CurrentY = CurrentY + 3;
@@ -140,46 +140,43 @@ namespace WebPrinter
         static void qrbarcode(string txtcode)
         {
             BarcodeWriter writer = new BarcodeWriter();
-            ZXing.Common.EncodingOptions qroptions;
 
 
             //Image generating for QR
-            qroptions = new ZXing.Common.EncodingOptions { Width = 40, Height = 40, Margin = 0, PureBarcode = false };
-            qroptions.Hints.Add(EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
+            ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions { Width = 40, Height = 40, Margin = 0, PureBarcode = false };
+            options.Hints.Add(EncodeHintType.ERROR_CORRECTION, ZXing.QrCode.Internal.ErrorCorrectionLevel.H);
             writer.Renderer = new ZXing.Rendering.BitmapRenderer();
 
-            writer.Options = qroptions;
+            writer.Options = options;
             writer.Format = ZXing.BarcodeFormat.QR_CODE;
-            Bitmap b1 = writer.Write(txtcode);
+            Bitmap qrBitmap = writer.Write(txtcode);
 
-            graphic.DrawImage(b1, rightMargin - 50, CurrentY + 5, 40, 40);
+            graphic.DrawImage(qrBitmap, rightMargin - 50, CurrentY + 5, 40, 40);
             
             writer = new BarcodeWriter();
-            qroptions = new ZXing.Common.EncodingOptions { Width = 150, Height = 25, Margin = 0, PureBarcode = true };
+            options = new ZXing.Common.EncodingOptions { Width = 150, Height = 25, Margin = 0, PureBarcode = true };
 
-            writer.Options = qroptions;
+            writer.Options = options;
             writer.Format = BarcodeFormat.CODE_128;
 
-            Bitmap b2 = writer.Write(txtcode);
+            Bitmap barcodeBitmap = writer.Write(txtcode);
 
             CurrentY += 10;
-            graphic.DrawImage(b2, CurrentX + leftaddmar, CurrentY, 150, 25);
+            graphic.DrawImage(barcodeBitmap, CurrentX + leftaddmar, CurrentY, 150, 25);
         }
         static void barcode(string txtcode, int w, int h, int cx = 0, bool lineheight = true)
         {
             //zxing
             BarcodeWriter writer = new BarcodeWriter();
-            writer = new BarcodeWriter();
-            ZXing.Common.EncodingOptions qroptions;
-            qroptions = new ZXing.Common.EncodingOptions{Width = w*3, Height = h*3, Margin = 0, PureBarcode = true, NoPadding=true};
-            writer.Options = qroptions;
+            ZXing.Common.EncodingOptions options = new ZXing.Common.EncodingOptions{Width = w*3, Height = h*3, Margin = 0, PureBarcode = true, NoPadding=true};
+            writer.Options = options;
             writer.Format = BarcodeFormat.CODE_128;
 
-            Bitmap b2 = writer.Write(txtcode);
+            Bitmap bitmap = writer.Write(txtcode);
             
 
-            graphic.DrawImage(b2, cx == 0 ? CurrentX : cx, CurrentY, w, h);
-            b2.Dispose();
+            graphic.DrawImage(bitmap, cx == 0 ? CurrentX : cx, CurrentY, w, h);
+            bitmap.Dispose();
             if (lineheight) CurrentY = CurrentY + h;
 
 
@@ -254,7 +251,7 @@ namespace WebPrinter
 
         static void DrawStringFromBottom(string text, Font font, bool lineheight = true, TextAlign align = TextAlign.LEFT, bool ismoney = false, int leftadd = 0, int leftm = 0, int newwidth = 0)
         {
-            if (lineheight) CurrentBottomY = (int)CurrentBottomY - (int)graphic.MeasureString(text, font).Height;
+            if (lineheight) CurrentBottomY = CurrentBottomY - (int)graphic.MeasureString(text, font).Height;
             switch (align)
             {
                 case TextAlign.LEFT:
@@ -292,12 +289,10 @@ namespace WebPrinter
 
         static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0)
         {
-            SizeF textsize = new SizeF();
-            textsize = graphic.MeasureString(text, font);
+            SizeF textsize = graphic.MeasureString(text, font);
             RectangleF rect = new RectangleF((CurrentX + leftaddmar + leftadd), !frombottom ? CurrentY : (float)Math.Ceiling(CurrentBottomY - (textsize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * textsize.Height), (newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd)), (newheight > 0 ? newheight : (float)Math.Ceiling((textsize.Width / ((newwidth > 0 ? newwidth : InvoiceWidth) - (leftaddmar + leftadd)) + 1) * textsize.Height)) + hightadd);
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));
             if (!frombottom) CurrentY = CurrentY + (int)rect.Height;

@@ -168,9 +168,7 @@ namespace WebPrinter
         private static void barcode(string txtcode, int w, int h, int cx = 0)
         {
             BarcodeWriter bw = new BarcodeWriter();
-            bw = new BarcodeWriter();
-            EncodingOptions options;
-            options = new EncodingOptions
+            EncodingOptions options = new EncodingOptions
             {
                 Width = w,
                 Height = h,
@@ -300,19 +298,17 @@ namespace WebPrinter
         private static void DrawInBox(string text, StringAlignment align, Font font,
             bool frombottom = false, int leftadd = 0, float hightadd = 0, int newwidth = 0, int newheight = 0)
         {
-            SizeF mise = new SizeF();
-            mise = graphic.MeasureString(text, font);
+            SizeF textSize = graphic.MeasureString(text, font);
 
             RectangleF rect = new RectangleF(
                                                        CurrentX + leftaddmar + leftadd,
-                                                       frombottom == false ? CurrentY : (float)Math.Ceiling(CurrentBottomY - (((mise.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * (mise.Height))),
+                                                       frombottom == false ? CurrentY : (float)Math.Ceiling(CurrentBottomY - (((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * (textSize.Height))),
                                                        (newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd)),
-                                                       newheight > 0 ? newheight : (float)Math.Ceiling((((mise.Width / ((newwidth > 0 ? newwidth : InvoiceWidth)
-                                                       - (leftaddmar + leftadd))) + 1) * (mise.Height))) + hightadd
+                                                       newheight > 0 ? newheight : (float)Math.Ceiling((((textSize.Width / ((newwidth > 0 ? newwidth : InvoiceWidth)
+                                                       - (leftaddmar + leftadd))) + 1) * (textSize.Height))) + hightadd
                                                        );
             sf.LineAlignment = StringAlignment.Far;
             sf.Alignment = align;
-            TextFormatFlags tf = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));
             if (frombottom == false)

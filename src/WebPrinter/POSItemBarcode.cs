@@ -188,7 +188,7 @@ namespace WebPrinter
             barcode.Options = optionbarcode;
             barcode.Format = BarcodeFormat.QR_CODE;
             Bitmap map = barcode.Write(txtcode);
-            graphic.DrawImage((Image)map, rightMargin - 50, CurrentY+5, 40, 40);
+            graphic.DrawImage(map, rightMargin - 50, CurrentY+5, 40, 40);
 
             barcode = new BarcodeWriter();
             EncodingOptions option = new EncodingOptions
@@ -203,15 +203,13 @@ namespace WebPrinter
             barcode.Format = BarcodeFormat.CODE_128;
             map = barcode.Write(txtcode);
             CurrentY += 10;
-            graphic.DrawImage((Image)map, CurrentX + leftaddmar, CurrentY, 150, 25);
+            graphic.DrawImage(map, CurrentX + leftaddmar, CurrentY, 150, 25);
 
         }
 
         static void barcode(string txtcode, int w, int h)
         {
             BarcodeWriter barcode = new BarcodeWriter();
-
-            barcode = new BarcodeWriter();
 
             EncodingOptions option = new EncodingOptions
             {
@@ -224,7 +222,7 @@ namespace WebPrinter
             barcode.Options = option;
             barcode.Format = BarcodeFormat.CODE_128;
             Bitmap map = barcode.Write(txtcode);
-            graphic.DrawImage((Image)map, CurrentX, CurrentY, w, h);
+            graphic.DrawImage(map, CurrentX, CurrentY, w, h);
             map.Dispose();
 
             CurrentY += h;
@@ -344,9 +342,7 @@ namespace WebPrinter
 
         static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0.0f)
         {
-            SizeF size;
-            size = new SizeF();
-            size = graphic.MeasureString(text, font);
+            SizeF size = graphic.MeasureString(text, font);
 
             RectangleF area = new RectangleF(CurrentX + leftaddmar + leftadd,
                 (!frombottom) ? (float)CurrentY : (float)Math.Ceiling(CurrentBottomY - ((size.Width) / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * size.Height),
@@ -356,7 +352,6 @@ namespace WebPrinter
 
             sf.Alignment = align;
 
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, area, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(area));
             if (!frombottom)

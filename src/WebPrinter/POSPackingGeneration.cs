@@ -92,7 +92,6 @@ namespace WebPrinter
         static void PackMid(Graphics g)
         {
             CurrentY = topMargin - 5;
-            var pack = objdata["product_master"];
             CurrentY += 15;
             DrawString(objdata["product_master"]["Name"].ToString(), drawFont, TextAlign.CENTER);
             CurrentY += 5;
@@ -146,15 +145,15 @@ namespace WebPrinter
 
         private static void SetInvoiceData()
         {
-            var paytype = objdata["invoice_order_pay"];
+            var pay = objdata["invoice_order_pay"];
             var cus = objdata["customer_order"];
-            if (paytype != null)
+            if (pay != null)
             {
                 DrawString((objdata["RefInv"].ToString() != "" ? "EXCHANGE " : "") + "INVOICE NO", InvoiceFont, false, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 2);
                 DrawLineVertical(InvoiceWidth / 2, CurrentY, (int)graphic.MeasureString("A", InvoiceFont).Height + (int)graphic.MeasureString("A", InvoiceFontHigh).Height);
                 DrawString("NET TOTAL", InvoiceFont, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
                 DrawString(objdata["InvNo"].ToString(), InvoiceFontHigh, false, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 2);
-                DrawString("LKR " + String.Format("{0:0.00}", paytype["NetTotal"]), InvoiceFontHigh, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
+                DrawString("LKR " + String.Format("{0:0.00}", pay["NetTotal"]), InvoiceFontHigh, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
                 DrawLine();
                 CurrentY += 3;
                 DrawString(objdata["Type"].ToString(), InvoiceFont, TextAlign.CENTER);
@@ -352,14 +351,12 @@ namespace WebPrinter
 
         private static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0, float hightadd = 0)
         {
-            SizeF t = new SizeF();
-            t = graphic.MeasureString(text, font);
-            RectangleF rect = new RectangleF(CurrentX + leftaddmar + leftadd, frombottom ? (int)Math.Ceiling(CurrentBottomY - ((t.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * t.Height) : CurrentY,
-                InvoiceWidth - (leftaddmar + leftadd), (int)Math.Ceiling(((t.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * t.Height) + hightadd);
+            SizeF textSize = graphic.MeasureString(text, font);
+            RectangleF rect = new RectangleF(CurrentX + leftaddmar + leftadd, frombottom ? (int)Math.Ceiling(CurrentBottomY - ((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * textSize.Height) : CurrentY,
+                InvoiceWidth - (leftaddmar + leftadd), (int)Math.Ceiling(((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd))) + 1) * textSize.Height) + hightadd);
 
             sf.LineAlignment = StringAlignment.Far;
             sf.Alignment = align;
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));
             if (!frombottom) CurrentY += (int)rect.Height;

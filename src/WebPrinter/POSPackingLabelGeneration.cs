@@ -95,11 +95,11 @@ namespace WebPrinter
         {
             CurrentY = topMargin;
             CurrentX = leftMargin;
-            Image im = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.jpg");
+            Image logo = Image.FromFile(AppDomain.CurrentDomain.BaseDirectory + "img\\logo.jpg");
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Default;
             CurrentX += 10;
-            g.DrawImage(im, CurrentX, CurrentY + 5, 120, 72);
-            im.Dispose();
+            g.DrawImage(logo, CurrentX, CurrentY + 5, 120, 72);
+            logo.Dispose();
             DrawString(Program.INI.Read("COMPANY", "name"), ComHeadfont, TextAlign.CENTER, 120);
             DrawString(Program.INI.Read("COMPANY", "web"), InvoiceFont, TextAlign.CENTER, 120);
             DrawString(Program.INI.Read("COMPANY", "tp"), InvoiceFont, TextAlign.CENTER, 120);
@@ -115,9 +115,9 @@ namespace WebPrinter
             DrawString("SHIP To   : ", InvoiceFont2, false, 10);
             DrawString(objdata["ShipName"].ToString() == "" ? objdata["customer"]["Name"].ToString() : objdata["ShipName"].ToString(), InvoiceFont2, 80);
             var shipaddress = objdata["ShipAddress"].ToString() == "" ? objdata["customer"]["Address"].ToString() : objdata["ShipAddress"].ToString();
-            var tips = shipaddress.Split(',');
-            foreach (var tip in tips)
-                DrawString(tip.Trim(' '), InvoiceFont2, 80);
+            var addressLines = shipaddress.Split(',');
+            foreach (var addressLine in addressLines)
+                DrawString(addressLine.Trim(' '), InvoiceFont2, 80);
             DrawString(objdata["ShipTel"].ToString() == "" ? objdata["customer"]["Tp"].ToString() : objdata["ShipTel"].ToString(), InvoiceFont2, 80);
             CurrentY += 5;
             DrawLine();
@@ -125,15 +125,15 @@ namespace WebPrinter
 
         private static void SetInvoiceData()
         {
-            JToken ipo = objdata["invoice_order_pay"];
-            if (ipo!=null)
+            JToken pay = objdata["invoice_order_pay"];
+            if (pay!=null)
             {
 
                 DrawString((objdata["RefInv"].ToString() != "" ? "EXCHANGE " : "") + "INVOICE NO", InvoiceFont, false, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 2);
                 DrawLineVertical(InvoiceWidth / 2, CurrentY, ((int)graphic.MeasureString("A", InvoiceFont).Height + (int)graphic.MeasureString("A", InvoiceFontHigh).Height));
                 DrawString("NET TOTAL", InvoiceFont, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
                 DrawString(objdata["InvNo"].ToString(), InvoiceFontHigh, false, TextAlign.CENTER, false, 0, 0, InvoiceWidth / 2);
-                DrawString("LKR " + string.Format("{0:0.00}", ipo["NetTotal"]), InvoiceFontHigh, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
+                DrawString("LKR " + string.Format("{0:0.00}", pay["NetTotal"]), InvoiceFontHigh, true, TextAlign.CENTER, false, 0, InvoiceWidth / 2, 0);
                 DrawLine();
                 CurrentY += 3;
                 DrawString(objdata["Type"].ToString(), InvoiceFont, TextAlign.CENTER);
@@ -163,9 +163,9 @@ namespace WebPrinter
             writer.Renderer = new BitmapRenderer();
             writer.Options = qrop;
             writer.Format = BarcodeFormat.QR_CODE;
-            System.Drawing.Bitmap imgbf = writer.Write(objdata["InvNo"].ToString());
-            graphic.DrawImage(imgbf, rightMargin - 85, CurrentY+5, 75, 75);
-            imgbf.Dispose();
+            System.Drawing.Bitmap bitmap = writer.Write(objdata["InvNo"].ToString());
+            graphic.DrawImage(bitmap, rightMargin - 85, CurrentY+5, 75, 75);
+            bitmap.Dispose();
 
             DrawLineVertical(rightMargin - 100, CurrentY, 85);
 
@@ -180,18 +180,18 @@ namespace WebPrinter
             };
             writer.Options = op;
             writer.Format = BarcodeFormat.CODE_128;
-            imgbf = writer.Write(objdata["InvNo"].ToString());
+            bitmap = writer.Write(objdata["InvNo"].ToString());
             
             CurrentY += 10;
-            graphic.DrawImage(imgbf, CurrentX, CurrentY, InvoiceWidth-100, 65);
-            imgbf.Dispose();
+            graphic.DrawImage(bitmap, CurrentX, CurrentY, InvoiceWidth-100, 65);
+            bitmap.Dispose();
             CurrentY += 72;
             DrawLine();
         }
 
         private static void SetInvoiceFooter()
         {
-            DrawInBox("NOTE TO COURIER : "+Program.INI.Read("NOTE","notice").ToString(), StringAlignment.Center, true);
+            DrawInBox("NOTE TO COURIER : "+Program.INI.Read("NOTE","notice"), StringAlignment.Center, true);
             DrawLine(true);
             DrawInBox(Program.INI.Read("NOTE", "order"), StringAlignment.Center, true);
             DrawLine(true);
@@ -248,10 +248,9 @@ namespace WebPrinter
 
         private static void DrawInBox(string text, StringAlignment align, bool frombottom = false)
         {
-            SizeF fsize=new SizeF();
-            fsize = graphic.MeasureString(text, InvoiceFont);
-            RectangleF rect = new RectangleF(CurrentX, !frombottom ? CurrentY : (CurrentBottomY - (((fsize.Width / InvoiceWidth)+1)* fsize.Height)),
-                InvoiceWidth, ((fsize.Width / InvoiceWidth)+1) * fsize.Height);
+            SizeF textSize = graphic.MeasureString(text, InvoiceFont);
+            RectangleF rect = new RectangleF(CurrentX, !frombottom ? CurrentY : (CurrentBottomY - (((textSize.Width / InvoiceWidth)+1)* textSize.Height)),
+                InvoiceWidth, ((textSize.Width / InvoiceWidth)+1) * textSize.Height);
             sf.LineAlignment = align;
             sf.Alignment = align;
 

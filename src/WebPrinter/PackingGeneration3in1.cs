@@ -118,16 +118,16 @@ namespace WebPrinter
         private static void PackMid()
         {
             CurrentX += cardleft;
-            JToken sm = objdata["stock_master"];
-            DrawInBox(sm["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright), 25);
+            JToken stock = objdata["stock_master"];
+            DrawInBox(stock["Name"].ToString(), StringAlignment.Center, InvoiceFont4bold, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright), 25);
             DrawString("MF DATE", InvoiceFont4, false, TextAlign.CENTER, false, 0, 0, (InvoiceWidth / 3 - (cardright + cardleft))/2);
             DrawString("EXP DATE", InvoiceFont4, true, TextAlign.CENTER, false, (InvoiceWidth / 3 - (cardright + cardleft)) / 2, 0, (InvoiceWidth / 3 - (cardright + cardleft)) / 2);
             DrawString(objdata["ManufactureDate"].ToString(), InvoiceFont4bold, false, TextAlign.CENTER, false, 0, 0, (InvoiceWidth / 3 - (cardleft + cardright)) / 2);
             DrawString(DateTime.Parse(objdata["ExpirDate"].ToString()).ToString("yyyy-MM-dd"), InvoiceFont4bold, true, TextAlign.CENTER, false, (InvoiceWidth / 3 - (cardright + cardleft)) / 2, 0, (InvoiceWidth / 3 - (cardright + cardleft)) / 2);
             CurrentY += 2;
-            barcode(sm["ItemCode"].ToString(), (InvoiceWidth/3 - (cardleft + cardright)) - 50, barcodeheight, 0, false);
+            barcode(stock["ItemCode"].ToString(), (InvoiceWidth/3 - (cardleft + cardright)) - 50, barcodeheight, 0, false);
             CurrentY += 2;
-            DrawString(sm["ItemCode"].ToString() + " - " + objdata["Lot"].ToString().PadLeft(4, '0'), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
+            DrawString(stock["ItemCode"].ToString() + " - " + objdata["Lot"].ToString().PadLeft(4, '0'), InvoiceFont4bold, true, TextAlign.RIGHT, false, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             DrawString(objdata["Retail"].ToString(), InvoiceFont4bold, true, TextAlign.RIGHT, true, 0, 0, InvoiceWidth / 3 - (cardleft + cardright));
             
             CurrentY = topMargin + cardtop;
@@ -156,7 +156,6 @@ namespace WebPrinter
         private static void barcode(string txtcode, int w,int h,int cx=0, bool lineheight=true)
         {
             BarcodeWriter barcode = new BarcodeWriter();
-            barcode = new BarcodeWriter();
             EncodingOptions options = new ZXing.Common.EncodingOptions {Width = w, Height = h, Margin = 0, PureBarcode = true };
             barcode.Options = options;
             barcode.Format = BarcodeFormat.CODE_128;
@@ -224,7 +223,6 @@ namespace WebPrinter
                     graphic.DrawString((ismoney) ? ("Rs. " + string.Format("{0:0.00}", Convert.ToDouble(text))) : text, font, BlackBrush, CurrentX + (newwidth == 0 ? InvoiceWidth - leftaddmar : newwidth) + leftadd - (int)graphic.MeasureString(((ismoney) ? ("Rs. " + string.Format("{0:0.00}", Convert.ToDouble(text))) : text), font).Width, CurrentY);
                     break;
             }
-            int textMidlllleft = (CurrentX + ((newwidth == 0 ? InvoiceWidth : newwidth) - leftaddmar) - (int)graphic.MeasureString(((ismoney) ? ("Rs. " + string.Format("{0:0.00}", Convert.ToDouble(text))) : text), font).Width);
             if (lineheight)
                 CurrentY += (int)graphic.MeasureString(text, font).Height;
         }
@@ -270,12 +268,10 @@ namespace WebPrinter
 
         private static void DrawInBox(string text, StringAlignment align, Font font, bool frombottom = false, int leftadd = 0,float hightadd = 0,int newwidth=0,int newheight=0)
         {
-            SizeF sizesf = new SizeF();
-            sizesf = graphic.MeasureString(text, font);
-            var rect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (int)Math.Ceiling(CurrentBottomY - ((sizesf.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * sizesf.Height)), (newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd)), newheight>0? (newheight): (float)Math.Ceiling((sizesf.Width / ((newwidth>0?newwidth:InvoiceWidth) - (leftaddmar + leftadd)) + 1) * sizesf.Height) + hightadd);
+            SizeF textSize = graphic.MeasureString(text, font);
+            var rect = new RectangleF(CurrentX + leftaddmar + leftadd, !frombottom ? CurrentY : (int)Math.Ceiling(CurrentBottomY - ((textSize.Width / (InvoiceWidth - (leftaddmar + leftadd)) + 1) * textSize.Height)), (newwidth > 0 ? newwidth : InvoiceWidth - (leftaddmar + leftadd)), newheight>0? (newheight): (float)Math.Ceiling((textSize.Width / ((newwidth>0?newwidth:InvoiceWidth) - (leftaddmar + leftadd)) + 1) * textSize.Height) + hightadd);
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = align;
-            TextFormatFlags flags = TextFormatFlags.WordBreak;
             graphic.DrawString(text, font, Brushes.Black, rect, sf);
             graphic.DrawRectangle(Pens.Transparent, Rectangle.Round(rect));
             if (!frombottom)
