@@ -5,7 +5,9 @@
 // - every print class's printdoc gets, for each page, the printable area that a Windows printer driver
 //   reports (the page's paper rectangle), where Mono leaves it 0 by 0, and draws in hundredths of an
 //   inch as on Windows: libgdiplus's printer graphics places shapes in hundredths but text in points,
-//   so both are drawn in points scaled to hundredths.
+//   so both are drawn in points scaled to hundredths;
+// - once a preview is over, every print class's printdoc prints to the printer again, as on Windows: Mono's
+//   PrintPreviewControl leaves it on the preview's print controller.
 using System;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -30,6 +32,7 @@ namespace MonoHost
                 PrintDocument printdoc = (PrintDocument)field.GetValue(null);
                 printdoc.QueryPageSettings += DriverPrintableArea;
                 printdoc.PrintPage += HundredthsOfAnInch;
+                printdoc.EndPrint += PrinterAfterPreview;
             }
         }
 
@@ -45,6 +48,31 @@ namespace MonoHost
             PaperSize paper = e.PageSettings.PaperSize;
             typeof(PageSettings).GetField("printableArea", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(e.PageSettings,
                 e.PageSettings.Landscape ? new RectangleF(0, 0, paper.Height, paper.Width) : new RectangleF(0, 0, paper.Width, paper.Height));
+        }
+
+        // Mono's Print() raises EndPrint before it calls the controller's OnEndPrint: that call ends the preview
+        // through AfterPreview, which then gives printdoc the StandardPrintController that Mono starts it with
+        static void PrinterAfterPreview(object sender, PrintEventArgs e)
+        {
+            PrintDocument printdoc = (PrintDocument)sender;
+            if (printdoc.PrintController.IsPreview)
+                printdoc.PrintController = new AfterPreview(printdoc.PrintController);
+        }
+
+        class AfterPreview : PrintController
+        {
+            readonly PrintController preview;
+
+            public AfterPreview(PrintController preview)
+            {
+                this.preview = preview;
+            }
+
+            public override void OnEndPrint(PrintDocument document, PrintEventArgs e)
+            {
+                preview.OnEndPrint(document, e);
+                document.PrintController = new StandardPrintController();
+            }
         }
 
         [STAThread]
